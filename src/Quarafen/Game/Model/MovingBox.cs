@@ -1,0 +1,40 @@
+using FarseerPhysics.Dynamics;
+using FarseerPhysics.Factories;
+using FarseerPhysics.Common;
+using Quarafen.Game;
+using Quarafen.Game.Manager;
+using Quarafen.Game.Level;
+using UnityEngine;
+using Microsoft.Xna.Framework;
+using Vectrosity;
+
+namespace Quarafen.Game.Model
+{
+	/// <summary>
+	/// Box placed upright for Left (rotated 90 degrees) or flat for Right.
+	/// </summary>
+	public class MovingBox : BaseObject {
+		public Direction direction;
+
+		public override void Setting() {
+			base.Setting();
+			Vector3 _rotation =  transform.rotation.eulerAngles;
+			switch (direction) {
+				case Direction.Left:
+					_rotation.z = 90;
+					transform.rotation = Quaternion.Euler(_rotation); break;
+				case Direction.Right:
+					_rotation.z = 0;
+					transform.rotation = Quaternion.Euler(_rotation); break;
+			}
+		}
+
+		public override void Init() {
+			base.Init();
+		}
+
+		public override void Restart() {
+			base.Restart();
+		}
+	}
+}
