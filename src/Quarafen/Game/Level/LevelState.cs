@@ -1,7 +1,7 @@
 namespace Quarafen.Game.Level
 {
     /// <summary>
-    /// Members number 0 to 6 in declaration order; reordering changes their integer values.
+    /// Members number 0 to 7 in declaration order; reordering changes their integer values.
     /// </summary>
     public enum LevelState
     {
@@ -11,6 +11,7 @@ namespace Quarafen.Game.Level
         FAIL,
         GUIDE,
         FAILSTAR,
-        SAVEME
+        SAVEME,
+        LOADING
     }
 }

@@ -2,11 +2,6 @@ using UnityEngine;
 using Quarafen.Game.Level;
 using Quarafen.Game.Manager;
 using LitJson;
-using Quarafen.Framework;
-using Quarafen.Framework.UI;
-using Quarafen.Game.JSON;
-using Quarafen.Framework.Pool;
-using Quarafen.Framework.Misc;
 
 namespace Quarafen.Game.Model
 {

@@ -24,7 +24,7 @@ namespace Quarafen.Game.Transition
             RenderTexture renderTexture = new RenderTexture(UnityEngine.Screen.width, UnityEngine.Screen.height, 24);
             Texture2D blankTexture = new Texture2D(UnityEngine.Screen.width, UnityEngine.Screen.height, TextureFormat.RGB24, false);
 
-            foreach (Camera camera in Camera.allCameras)
+            foreach (UnityEngine.Camera camera in UnityEngine.Camera.allCameras)
             {
                 if (camera.tag.Equals("LoadingCamera"))
                 {
@@ -41,10 +41,10 @@ namespace Quarafen.Game.Transition
             blankTexture.ReadPixels(new Rect(0, 0, UnityEngine.Screen.width, UnityEngine.Screen.height), 0, 0);
             blankTexture.Apply();
 
-            Camera.main.targetTexture = null;
+            UnityEngine.Camera.main.targetTexture = null;
             RenderTexture.active = null;
 
-            Destroy(renderTexture);
+            UnityEngine.Object.Destroy(renderTexture);
 
             return blankTexture;
         }

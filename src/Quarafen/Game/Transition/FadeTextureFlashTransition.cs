@@ -28,7 +28,7 @@ namespace Quarafen.Game.Transition
             RenderTexture renderTexture = new RenderTexture(UnityEngine.Screen.width, UnityEngine.Screen.height, 24);
             Texture2D blankTexture = new Texture2D(UnityEngine.Screen.width, UnityEngine.Screen.height, TextureFormat.RGB24, false);
 
-            foreach (Camera camera in Camera.allCameras)
+            foreach (UnityEngine.Camera camera in UnityEngine.Camera.allCameras)
             {
                 if (camera.tag.Equals("LoadingCamera"))
                 {
@@ -46,10 +46,10 @@ namespace Quarafen.Game.Transition
             // Apply is what uploads the read pixels for the shader.
             blankTexture.Apply();
 
-            Camera.main.targetTexture = null;
+            UnityEngine.Camera.main.targetTexture = null;
             RenderTexture.active = null;
 
-            Destroy(renderTexture);
+            UnityEngine.Object.Destroy(renderTexture);
 
             return blankTexture;
         }
