@@ -52,6 +52,20 @@ namespace Tests
             Frames(2);
         }
 
+        public static T Find<T>() where T : UnityEngine.Object
+        {
+            UnityEngine.Object[] found = Resources.FindObjectsOfTypeAll(typeof(T));
+            return found.Length > 0 ? (T)found[0] : null;
+        }
+
+        // A key held for one frame.
+        public static void Press(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            Engine.Frame();
+            Input.SetKey(key, false);
+        }
+
         // What the game writes to standard output while the action runs.
         public static string Output(Action action)
         {

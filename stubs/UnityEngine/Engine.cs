@@ -179,6 +179,7 @@ namespace UnityEngine
             Time.timeScale = 1f;
             Time.Restart();
             Input.Clear();
+            Screen.SetResolution(1280, 720, true);
             PlayerPrefs.DeleteAll();
             Resources.Clear();
         }
@@ -346,7 +347,7 @@ namespace UnityEngine
                 DestroyTree(go);
                 if (go.transform.parent != null)
                 {
-                    go.transform.parent.children.Remove(go.transform);
+                    go.transform.parent.children.RemoveAll(t => ReferenceEquals(t, go.transform));
                 }
             }
             else if (component != null)
@@ -364,7 +365,7 @@ namespace UnityEngine
                         Call(b, "OnDestroy", null, false);
                     }
                 }
-                component.go.components.Remove(component);
+                component.go.components.RemoveAll(c => ReferenceEquals(c, component));
                 component.destroyed = true;
             }
             else
@@ -394,7 +395,7 @@ namespace UnityEngine
                 DestroyTree(child.gameObject);
             }
             go.destroyed = true;
-            sceneObjects.Remove(go);
+            sceneObjects.RemoveAll(o => ReferenceEquals(o, go));
         }
 
         // Calls a message method by name, whatever its visibility, from the object's class up.
