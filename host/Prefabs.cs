@@ -19,6 +19,7 @@ namespace Host
             Resources.Register("Prefab/Menu/CommingSoon", () => Sprited("CommingSoon", "MainCollection", "comming_soon"));
             Resources.Register("Prefab/Menu/Dot", () => Sprited("Dot", "MainCollection", "dot"));
             Resources.Register("Prefab/Menu/DotCurrent", () => Sprited("DotCurrent", "MainCollection", "dot_current"));
+            RegisterLevel();
         }
 
         static GameObject Sprited(string name, string collection, string sprite)

@@ -16,6 +16,7 @@ namespace Host
         {
             Engine.AddScene(Loading, BuildLoading);
             Engine.AddScene(Main, BuildMain);
+            Engine.AddScene(Level, BuildLevel);
         }
 
         public static GameObject Child(GameObject parent, string name)

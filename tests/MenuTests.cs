@@ -12,7 +12,7 @@ namespace Tests
         {
             Play.ToMenu();
             MainInitialize menu = Play.Find<MainInitialize>();
-            menu.SendMessage("OnPlayClick");
+            Play.Tap(menu, "OnPlayClick");
             Play.Frames(45);
             return menu;
         }
@@ -26,7 +26,7 @@ namespace Tests
             Assert.Equal(1f, SoundKit.instance.backgroundSound.audioSource.volume);
 
             menu.speakerTog.IsOn = false;
-            menu.SendMessage("OnSpeakerToggle", menu.speakerTog);
+            Play.Tap(menu, "OnSpeakerToggle", menu.speakerTog);
             Assert.False(PlayerPrefsX.GetBool("ON_MUSIC_KEY", true));
             Assert.False(PlayerPrefsX.GetBool("ON_SOUND_KEY", true));
             Assert.Equal(0f, SoundKit.instance.soundEffectVolume);
@@ -46,7 +46,7 @@ namespace Tests
             Play.ToMenu();
             PlayerPrefs.SetInt("BREAKED_LEVEL_KEY", 3);
             MainInitialize menu = Play.Find<MainInitialize>();
-            menu.SendMessage("OnPlayClick");
+            Play.Tap(menu, "OnPlayClick");
             Play.Frames(45);
 
             foreach (MainInOutAnimation item in menu.List)
@@ -64,12 +64,12 @@ namespace Tests
             Assert.Equal(9, levels.holderIndicator.transform.childCount);
             Assert.Equal(new Vector3(-25, 0, 0), menu.backPage.transform.position);
 
-            menu.SendMessage("OnBackClick");
+            Play.Tap(menu, "OnBackClick");
             Play.Frames(25);
             Assert.False(levels.gameObject.activeSelf);
             Assert.Equal(new Vector3(0, -2, 0), menu.List[1].transform.position);
 
-            menu.SendMessage("OnPlayClick");
+            Play.Tap(menu, "OnPlayClick");
             Play.Frames(45);
             Play.Press(KeyCode.Escape);
             Play.Frames(25);
@@ -86,14 +86,14 @@ namespace Tests
             MainArrangeLevel levels = menu.levelHolder;
             float start = levels.transform.localPosition.x;
 
-            menu.SendMessage("OnNextPageClick");
+            Play.Tap(menu, "OnNextPageClick");
             Play.Frames(40);
 
             Assert.Equal(1, levels.currentPage);
             Assert.Equal(start - PageWidth, levels.transform.localPosition.x, 3);
             Assert.Equal(menu.backPage.destinationPosition, menu.backPage.transform.position);
 
-            menu.SendMessage("OnBackPageClick");
+            Play.Tap(menu, "OnBackPageClick");
             Play.Frames(40);
             Assert.Equal(0, levels.currentPage);
             Assert.Equal(start, levels.transform.localPosition.x, 3);
@@ -106,21 +106,21 @@ namespace Tests
             MainArrangeLevel levels = menu.levelHolder;
             float start = levels.transform.localPosition.x;
 
-            menu.SendMessage("OnBackPageClick");
+            Play.Tap(menu, "OnBackPageClick");
             Play.Frames(40);
             Assert.Equal(0, levels.currentPage);
             Assert.Equal(start, levels.transform.localPosition.x);
 
-            menu.SendMessage("OnNextPageClick");
+            Play.Tap(menu, "OnNextPageClick");
             Play.Frames(10);
-            menu.SendMessage("OnNextPageClick");
+            Play.Tap(menu, "OnNextPageClick");
             Play.Frames(40);
             Assert.Equal(1, levels.currentPage);
             Assert.Equal(start - PageWidth, levels.transform.localPosition.x, 3);
 
             for (int i = 0; i < 8; i++)
             {
-                menu.SendMessage("OnNextPageClick");
+                Play.Tap(menu, "OnNextPageClick");
                 Play.Frames(40);
             }
             Assert.Equal(7, levels.currentPage);
@@ -134,7 +134,7 @@ namespace Tests
             Play.ToMenu();
             MainInitialize menu = Play.Find<MainInitialize>();
 
-            string output = Play.Output(() => menu.SendMessage("OnRateClick"));
+            string output = Play.Output(() => Play.Tap(menu, "OnRateClick"));
 
             Assert.Contains("Android: RateGame()", output);
         }

@@ -10,32 +10,11 @@ using UnityEngine;
 
 public class FSBodyComponent : MonoBehaviour
 {
+    // Read when the body is made, as Type is.
     public BodyType Type = BodyType.Dynamic;
-    [SerializeField]
-    bool sensor;
-    [SerializeField]
-    bool bullet;
+    public bool isSensor;
+    public bool isBullet;
     Body body;
-
-    public bool isSensor
-    {
-        get { return sensor; }
-        set
-        {
-            sensor = value;
-            if (body != null) body.IsSensor = value;
-        }
-    }
-
-    public bool isBullet
-    {
-        get { return bullet; }
-        set
-        {
-            bullet = value;
-            if (body != null) body.IsBullet = value;
-        }
-    }
 
     public Body PhysicsBody
     {
@@ -61,7 +40,7 @@ public class FSBodyComponent : MonoBehaviour
         body = new Body(FSWorldComponent.PhysicsWorld);
         body.UserFSBodyComponent = this;
         body.BodyType = Type;
-        body.IsBullet = bullet;
+        body.IsBullet = isBullet;
         body.SetTransform(transform.position.Vector3ToFVector2(), transform.rotation.eulerAngles.z * Mathf.Deg2Rad);
         foreach (FSShapeComponent shape in Shapes(gameObject, new List<FSShapeComponent>()))
         {
@@ -72,7 +51,7 @@ public class FSBodyComponent : MonoBehaviour
             fixture.CollisionCategories = shape.CollisionCategories;
             fixture.CollidesWith = shape.CollidesWith;
         }
-        if (sensor)
+        if (isSensor)
         {
             body.IsSensor = true;
         }
