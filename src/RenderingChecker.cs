@@ -65,10 +65,9 @@ public class RenderingChecker : MonoBehaviour {
 			if(preCount == size-count)
 			{
 				count = size;
-				size = size + Mathf.Min(bundleCount, observers.Count);
-				// The loop ends once a group reaches the list end; the last size may pass Count,
-				// which the index loop would not guard.
-				if(size >= observers.Count)
+				size = Mathf.Min(size + bundleCount, observers.Count);
+				// The loop ends once the group that reaches the list end has passed.
+				if(count >= observers.Count)
 					stopCheck = false;
 			}
 			
