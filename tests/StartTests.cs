@@ -21,6 +21,7 @@ namespace Tests
             }
             Assert.Equal(1f, ResourceManager.Instance.progressBar.Value);
             Assert.Contains("TimeOut", output);
+            Assert.Contains("BEM Show InterstitialAd failed No fill", output);
             Assert.False(AdsManager.Instance.isLoadedInterstitialAd);
             Assert.Equal(0, Engine.exceptionCount);
         }

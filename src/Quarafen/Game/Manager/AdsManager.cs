@@ -72,6 +72,7 @@ namespace Quarafen.Game.Manager
 			if (!isLoadedInterstitialAd) {
 				interstitialAd = new InterstitialAd (adUnitId);
 				interstitialAd.OnAdLoaded += this.interstitial_AdLoaded;
+				interstitialAd.OnAdFailedToLoad += this.interstitial_AdFailedToLoad;
 
 				Debug.Log("Load InterstitialAd");
 
