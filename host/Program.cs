@@ -16,9 +16,8 @@ namespace Host
             float bar = -1f;
             string scene = null;
             bool drawn = false;
-            while (!Engine.quitRequested && frames < FrameCap)
+            while (frames < FrameCap && Engine.Run(1) == 1)
             {
-                Engine.Frame();
                 frames++;
                 ResourceManager resources = ResourceManager.Instance;
                 if (resources != null && resources.progressBar != null && resources.progressBar.Value != bar)

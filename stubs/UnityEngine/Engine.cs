@@ -78,6 +78,8 @@ namespace UnityEngine
             sceneToLoad = name;
         }
 
+        // Runs frames until Application.Quit() was called, then sends OnApplicationQuit, or until
+        // maxFrames. Frames stepped one by one go on after a quit and send nothing.
         public static int Run(int maxFrames)
         {
             int frames = 0;
@@ -85,6 +87,14 @@ namespace UnityEngine
             {
                 Frame();
                 frames++;
+            }
+            if (quitRequested && !quitSent)
+            {
+                quitSent = true;
+                foreach (MonoBehaviour b in LiveBehaviours())
+                {
+                    Call(b, "OnApplicationQuit", null, false);
+                }
             }
             return frames;
         }
@@ -116,14 +126,6 @@ namespace UnityEngine
                 string name = sceneToLoad;
                 sceneToLoad = null;
                 LoadScene(name);
-            }
-            if (quitRequested && !quitSent)
-            {
-                quitSent = true;
-                foreach (MonoBehaviour b in LiveBehaviours())
-                {
-                    Call(b, "OnApplicationQuit", null, false);
-                }
             }
         }
 
