@@ -20,6 +20,7 @@ namespace Host
             Resources.Register("Prefab/Menu/Dot", () => Sprited("Dot", "MainCollection", "dot"));
             Resources.Register("Prefab/Menu/DotCurrent", () => Sprited("DotCurrent", "MainCollection", "dot_current"));
             RegisterLevel();
+            RegisterMechanisms();
         }
 
         static GameObject Sprited(string name, string collection, string sprite)

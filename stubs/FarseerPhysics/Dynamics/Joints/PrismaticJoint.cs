@@ -109,21 +109,28 @@ namespace FarseerPhysics.Dynamics.Joints
             }
         }
 
+        /// <summary>True when a push along the axis (sign of along) would go past a limit already reached.</summary>
+        private bool AtLimit(float along)
+        {
+            return LimitEnabled && ((along > 0f && JointTranslation >= UpperLimit - 1e-3f) || (along < 0f && JointTranslation <= LowerLimit + 1e-3f));
+        }
+
         internal override float DrivenInvMass(FVector2 point, FVector2 direction)
         {
             float a = FVector2.Dot(Axis, direction);
-            if (LimitEnabled && ((a > 0f && JointTranslation >= UpperLimit - 1e-3f) || (a < 0f && JointTranslation <= LowerLimit + 1e-3f)))
-            {
-                return 0f;
-            }
-            return a * a / BodyB.SolverMass;
+            return AtLimit(a) ? 0f : a * a / BodyB.SolverMass;
         }
 
         internal override FVector2 DrivenVelocityAt(FVector2 point) => BodyB.LinearVelocity;
 
+        /// <summary>An impulse into a reached limit is taken by the limit, as DrivenInvMass says.</summary>
         internal override void DrivenImpulse(FVector2 point, FVector2 impulse)
         {
             FVector2 axis = Axis;
+            if (AtLimit(FVector2.Dot(axis, impulse)))
+            {
+                return;
+            }
             float speed = FVector2.Dot(BodyB.LinearVelocity, axis) + FVector2.Dot(axis, impulse) / BodyB.SolverMass;
             BodyB.SetVelocityInternal(axis * speed, 0f);
         }

@@ -119,21 +119,29 @@ namespace FarseerPhysics.Dynamics.Joints
             }
         }
 
+        /// <summary>True when a turn of the sign of turn would go past a limit already reached.</summary>
+        private bool AtLimit(float turn)
+        {
+            return LimitEnabled && ((turn > 0f && JointAngle >= UpperLimit - 1e-3f) || (turn < 0f && JointAngle <= LowerLimit + 1e-3f));
+        }
+
         internal override float DrivenInvMass(FVector2 point, FVector2 direction)
         {
             float c = FarseerMath.Cross(point - WorldAnchorA, direction);
-            if (LimitEnabled && ((c > 0f && JointAngle >= UpperLimit - 1e-3f) || (c < 0f && JointAngle <= LowerLimit + 1e-3f)))
-            {
-                return 0f;
-            }
-            return c * c / InertiaAboutAnchor;
+            return AtLimit(c) ? 0f : c * c / InertiaAboutAnchor;
         }
 
         internal override FVector2 DrivenVelocityAt(FVector2 point) => FarseerMath.Cross(BodyB.AngularVelocity, point - WorldAnchorA);
 
+        /// <summary>An impulse into a reached limit is taken by the limit, as DrivenInvMass says.</summary>
         internal override void DrivenImpulse(FVector2 point, FVector2 impulse)
         {
-            SetTurning(BodyB.AngularVelocity + FarseerMath.Cross(point - WorldAnchorA, impulse) / InertiaAboutAnchor);
+            float c = FarseerMath.Cross(point - WorldAnchorA, impulse);
+            if (AtLimit(c))
+            {
+                return;
+            }
+            SetTurning(BodyB.AngularVelocity + c / InertiaAboutAnchor);
         }
 
         internal override void DrivenMove(FVector2 point, FVector2 impulse)
