@@ -1,6 +1,6 @@
 // Stand-in for the SoundKit audio player: keeps the volumes, the background sound and the
 // playing sounds, ends each one after its clip length or given time and calls its completion
-// handler. Nothing is heard; the last one-shot is recorded for tests.
+// handler. Nothing is heard.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,10 +12,6 @@ public class SoundKit : MonoBehaviour
     public float soundEffectVolume = 1f;
     public SKSound backgroundSound;
 
-    // What was played, for tests to read.
-    public AudioClip lastOneShot;
-    public float lastOneShotVolume;
-    public int oneShotCount;
     public readonly List<SKSound> playing = new List<SKSound>();
 
     // Kept across scene loads: the boot scene holds the only one.
@@ -27,9 +23,6 @@ public class SoundKit : MonoBehaviour
 
     public void playOneShot(AudioClip clip, float volume)
     {
-        lastOneShot = clip;
-        lastOneShotVolume = volume * soundEffectVolume;
-        oneShotCount++;
     }
 
     public void playBackgroundMusic(AudioClip clip, float volume, bool loop)

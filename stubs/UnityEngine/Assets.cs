@@ -274,7 +274,6 @@ namespace UnityEngine
             set { values["_MainTex_ST"] = value; }
         }
 
-        public bool HasProperty(string name) { return values.ContainsKey(name); }
         public void SetFloat(string name, float value) { values[name] = value; }
         public float GetFloat(string name) { return values.ContainsKey(name) ? Convert.ToSingle(values[name]) : 0f; }
         public void SetInt(string name, int value) { values[name] = value; }
@@ -298,30 +297,19 @@ namespace UnityEngine
         }
     }
 
-    // Plays in game time; nothing is heard.
+    // Keeps what is set on it; nothing is heard.
     public class AudioSource : Behaviour
     {
-        bool playing;
-        float startTime;
-
         public AudioClip clip;
         public float volume = 1f;
         public bool loop;
 
-        public bool isPlaying
-        {
-            get { return playing && clip != null && (loop || Time.time - startTime < clip.length); }
-        }
-
         public void Play()
         {
-            playing = true;
-            startTime = Time.time;
         }
 
         public void Stop()
         {
-            playing = false;
         }
     }
 
@@ -339,10 +327,8 @@ namespace UnityEngine
     {
         public RenderTexture targetTexture;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = Color.black;
         public float orthographicSize = 5f;
         public float depth;
-        public int renderCount;
 
         public static Camera main
         {
@@ -372,7 +358,6 @@ namespace UnityEngine
 
         public void Render()
         {
-            renderCount++;
         }
 
         float halfHeight { get { return orthographicSize; } }

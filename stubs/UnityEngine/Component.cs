@@ -69,11 +69,6 @@ namespace UnityEngine
             return Engine.StartCoroutine(this, routine);
         }
 
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this);
-        }
-
         public static void print(object message)
         {
             Debug.Log(message);
@@ -104,12 +99,6 @@ namespace UnityEngine
         {
             get { return scale0; }
             set { scale0 = value; }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return rotation0.eulerAngles; }
-            set { rotation0 = Quaternion.Euler(value); }
         }
 
         public Vector3 position

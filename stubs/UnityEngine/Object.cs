@@ -83,10 +83,6 @@ namespace UnityEngine
             return Instantiator.Copy(original, position, rotation);
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Instantiator.Copy(original, null, null);
-        }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

@@ -18,7 +18,6 @@ namespace UnityEngine
 
         public static float deltaTime { get { return Engine.FrameTime * scale; } }
         public static float time { get { return elapsed; } }
-        public static int frameCount { get { return Engine.frameCount; } }
 
         internal static void Advance() { elapsed += deltaTime; }
         internal static void Restart() { elapsed = 0f; }
@@ -112,9 +111,7 @@ namespace UnityEngine
             return ints.TryGetValue(key, out value) ? value : defaultValue;
         }
 
-        public static int GetInt(string key) { return GetInt(key, 0); }
         public static void SetInt(string key, int value) { ints[key] = value; }
-        public static bool HasKey(string key) { return ints.ContainsKey(key); }
         public static void DeleteAll() { ints.Clear(); }
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for the Vectrosity line-drawing library: a VectorLine keeps its points, material,
-// width, colour and sorting; Draw3D draws nothing and only counts the draws.
+// width, colour and sorting; Draw3D draws nothing and keeps the last line drawn.
 using UnityEngine;
 
 namespace Vectrosity
@@ -22,7 +22,6 @@ namespace Vectrosity
         public LineType lineType;
         public int sortingLayerID;
         public int sortingOrder;
-        public int drawCount;
 
         public VectorLine(string name, Vector3[] points, Material material, float width, LineType lineType)
         {
@@ -43,7 +42,6 @@ namespace Vectrosity
 
         public void Draw3D()
         {
-            drawCount++;
             lastDrawn = this;
         }
     }
