@@ -43,10 +43,15 @@ namespace Host
 
         public static void Start()
         {
+            Register();
+            Engine.LoadScene(Scenes.Loading);
+        }
+
+        public static void Register()
+        {
             Art.Register();
             Prefabs.Register();
             Scenes.Register();
-            Engine.LoadScene(Scenes.Loading);
         }
 
         static bool AllRendered()

@@ -26,9 +26,7 @@ namespace Tests
             if (!registered)
             {
                 registered = true;
-                Art.Register();
-                Prefabs.Register();
-                Scenes.Register();
+                Program.Register();
             }
         }
 
