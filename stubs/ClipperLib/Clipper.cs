@@ -1,4 +1,4 @@
-// Stand-in for the Clipper 6 polygon library (ClipperLib): the calls LevelBase makes, handed on
+// A stand-in for the Clipper 6 polygon library (ClipperLib): the calls LevelBase makes, handed on
 // to the Clipper2 package. Subject and clip must use the same fill type.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.Xna.Framework.FVector2, the 2D vector of the Farseer Physics Unity port: a mutable struct with X and Y fields.
+// A stand-in for Microsoft.Xna.Framework.FVector2, the 2D vector of the Farseer Physics Unity port: a mutable struct with X and Y fields.
 using System;
 
 namespace Microsoft.Xna.Framework

@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Unity wrapper's body component: builds its body on first use from the
+// A stand-in for the Farseer Unity wrapper's body component: builds its body on first use from the
 // shapes on its object and children, copies the body's pose to the transform every Update and
 // takes the body out of the world when destroyed.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Unity wrapper's conversions between engine and physics vectors,
+// A stand-in for the Farseer Unity wrapper's conversions between engine and physics vectors,
 // written as extension methods so that both call forms work.
 using Microsoft.Xna.Framework;
 using UnityEngine;

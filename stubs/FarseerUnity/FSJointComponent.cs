@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Unity wrapper's joint components: the base finds the two bodies from
+// A stand-in for the Farseer Unity wrapper's joint components: the base finds the two bodies from
 // ComponentA and ComponentB (B defaulting to its own object) and builds the joint at the end of
 // its first frame, after the level has set ComponentA.
 using System.Collections;

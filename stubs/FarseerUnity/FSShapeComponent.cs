@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Unity wrapper's shape component: a box, circle or polygon in the
+// A stand-in for the Farseer Unity wrapper's shape component: a box, circle or polygon in the
 // object's local space, with the fixture values its body gives it.
 using FarseerPhysics.Dynamics;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Unity wrapper's world component: makes the physics world in Awake and
+// A stand-in for the Farseer Unity wrapper's world component: makes the physics world in Awake and
 // steps it every Update with the frame's time.
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;

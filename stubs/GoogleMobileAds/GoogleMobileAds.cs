@@ -1,4 +1,4 @@
-// Stand-in for the Google Mobile Ads plugin (3.x API): no ad ever loads. LoadAd raises
+// A stand-in for the Google Mobile Ads plugin (3.x API): no ad ever loads. LoadAd raises
 // OnAdFailedToLoad with "No fill" at once; Show, Hide and Destroy do nothing.
 using System;
 

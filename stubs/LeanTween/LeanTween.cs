@@ -1,4 +1,4 @@
-// Stand-in for the LeanTween tweening library: linear moves and scales over game time, run
+// A stand-in for the LeanTween tweening library: linear moves and scales over game time, run
 // frame by frame by a hidden runner object, then the completion action.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the PlayerPrefsX helper: booleans kept as 1/0 ints in PlayerPrefs.
+// A stand-in for the PlayerPrefsX helper: booleans kept as 1/0 ints in PlayerPrefs.
 using UnityEngine;
 
 public static class PlayerPrefsX

@@ -1,4 +1,4 @@
-// Stand-in for the SoundKit audio player: keeps the volumes, the background sound and the
+// A stand-in for the SoundKit audio player: keeps the volumes, the background sound and the
 // playing sounds, ends each one after its clip length or given time and calls its completion
 // handler. Nothing is heard.
 using System;

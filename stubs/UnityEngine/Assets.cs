@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's assets and render components: Resources, text, textures,
+// A stand-in for the Unity engine's assets and render components: Resources, text, textures,
 // materials, shaders, audio, cameras and renderers. Nothing is drawn or heard.
 using System;
 using System.Collections.Generic;

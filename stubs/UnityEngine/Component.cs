@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Component, Behaviour, MonoBehaviour and Transform.
+// A stand-in for the Unity engine's Component, Behaviour, MonoBehaviour and Transform.
 using System;
 using System.Collections;
 using System.Collections.Generic;

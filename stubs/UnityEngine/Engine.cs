@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's player loop: scenes, frames, messages and coroutines.
+// A stand-in for the Unity engine's player loop: scenes, frames, messages and coroutines.
 // The host and the tests drive it with AddScene, LoadScene, Frame and Run.
 using System;
 using System.Collections;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's GameObject: components, activity, tags and messages.
+// A stand-in for the Unity engine's GameObject: components, activity, tags and messages.
 using System;
 using System.Collections.Generic;
 

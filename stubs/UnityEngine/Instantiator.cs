@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Instantiate: a deep copy of a GameObject tree. Serialized fields
+// A stand-in for the Unity engine's Instantiate: a deep copy of a GameObject tree. Serialized fields
 // (public or [SerializeField]) are copied; those that point inside the copied tree, in arrays and
 // lists too, are pointed at the copies. Other fields keep their initial values, as in the engine.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's math types: vectors, quaternion, colour, rectangle and Mathf.
+// A stand-in for the Unity engine's math types: vectors, quaternion, colour, rectangle and Mathf.
 using System;
 
 namespace UnityEngine

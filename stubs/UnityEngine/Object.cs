@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Object: destroyed objects compare equal to null, as in the engine.
+// A stand-in for the Unity engine's Object: destroyed objects compare equal to null, as in the engine.
 using System;
 using System.Collections.Generic;
 

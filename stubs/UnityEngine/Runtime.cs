@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's static services: time, application, input, screen, log,
+// A stand-in for the Unity engine's static services: time, application, input, screen, log,
 // player preferences, GUI buttons, gizmos and the Android bridge.
 using System;
 using System.Collections.Generic;

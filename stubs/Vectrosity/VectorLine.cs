@@ -1,4 +1,4 @@
-// Stand-in for the Vectrosity line-drawing library: a VectorLine keeps its points, material,
+// A stand-in for the Vectrosity line-drawing library: a VectorLine keeps its points, material,
 // width, colour and sorting; Draw3D draws nothing and keeps the last line drawn.
 using UnityEngine;
 

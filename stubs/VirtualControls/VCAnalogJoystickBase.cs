@@ -1,4 +1,4 @@
-// Stand-in for the Virtual Controls touch kit's analog joystick base: a moving part that follows a
+// A stand-in for the Virtual Controls touch kit's analog joystick base: a moving part that follows a
 // captured touch within range of its origin, and the axes read from its offset.
 using System.Collections.Generic;
 using UnityEngine;

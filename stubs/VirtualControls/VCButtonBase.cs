@@ -1,4 +1,4 @@
-// Stand-in for the Virtual Controls touch kit's buttons: VCButtonBase and VCButtonWithBehaviours.
+// A stand-in for the Virtual Controls touch kit's buttons: VCButtonBase and VCButtonWithBehaviours.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for the Virtual Controls touch kit's base of touchable controls: a collider object
+// A stand-in for the Virtual Controls touch kit's base of touchable controls: a collider object
 // seen through a camera.
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for the Virtual Controls touch kit's D-pad: its directions are what the host or a
+// A stand-in for the Virtual Controls touch kit's D-pad: its directions are what the host or a
 // test presses.
 using System.Collections.Generic;
 using UnityEngine;

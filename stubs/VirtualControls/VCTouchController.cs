@@ -1,4 +1,4 @@
-// Stand-in for the Virtual Controls touch kit's touch controller and touch wrapper: the engine has
+// A stand-in for the Virtual Controls touch kit's touch controller and touch wrapper: the engine has
 // no real touches, so the controller holds the touches that the host or a test gives.
 using System.Collections.Generic;
 using UnityEngine;

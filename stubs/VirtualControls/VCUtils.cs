@@ -1,4 +1,4 @@
-// Stand-in for the Virtual Controls touch kit's helpers.
+// A stand-in for the Virtual Controls touch kit's helpers.
 using UnityEngine;
 
 public static class VCUtils

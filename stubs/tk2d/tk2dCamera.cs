@@ -1,4 +1,4 @@
-// Stand-in for the 2D Toolkit's camera: native resolution, pixels per meter and zoom, kept in step
+// A stand-in for the 2D Toolkit's camera: native resolution, pixels per meter and zoom, kept in step
 // with the Camera on its object (orthographic size = native height / 2 / pixels per meter / zoom).
 using System;
 using UnityEngine;

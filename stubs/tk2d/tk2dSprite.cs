@@ -1,4 +1,4 @@
-// Stand-in for the 2D Toolkit's sprite components (plain, sliced, clipped): they keep their
+// A stand-in for the 2D Toolkit's sprite components (plain, sliced, clipped): they keep their
 // collection, sprite, colour, scale and shape; nothing is drawn.
 using UnityEngine;
 

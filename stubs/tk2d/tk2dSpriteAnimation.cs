@@ -1,4 +1,4 @@
-// Stand-in for the 2D Toolkit's sprite animation library and animator: clips are lists of sprites
+// A stand-in for the 2D Toolkit's sprite animation library and animator: clips are lists of sprites
 // shown at fps frames per game second; the animator keeps its clip and playing state and sets the
 // sprite of the tk2dBaseSprite on its object. Nothing is drawn.
 using System;

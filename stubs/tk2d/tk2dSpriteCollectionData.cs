@@ -1,4 +1,4 @@
-// Stand-in for the 2D Toolkit's sprite collection, sprite definition and font assets: no pixels;
+// A stand-in for the 2D Toolkit's sprite collection, sprite definition and font assets: no pixels;
 // every sprite is a blank 1 x 1 world-unit sprite of 32 x 32 texels.
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Stand-in for the 2D Toolkit's text mesh: it keeps its text, font and layout values; nothing is drawn.
+// A stand-in for the 2D Toolkit's text mesh: it keeps its text, font and layout values; nothing is drawn.
 using UnityEngine;
 
 [RequireComponent(typeof(MeshRenderer))]

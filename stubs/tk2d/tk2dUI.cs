@@ -1,4 +1,4 @@
-// Stand-in for the 2D Toolkit's UI toggle button and progress bar: they keep their state. The
+// A stand-in for the 2D Toolkit's UI toggle button and progress bar: they keep their state. The
 // handlers a toggle would call are sent by the host or a test (SendMessage).
 using UnityEngine;
 

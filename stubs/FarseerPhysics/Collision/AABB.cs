@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Physics library's Collision.AABB, RayCastInput and RayCastOutput.
+// A stand-in for the Farseer Physics library's Collision.AABB, RayCastInput and RayCastOutput.
 using Microsoft.Xna.Framework;
 
 namespace FarseerPhysics.Collision

@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Physics library's polygon collision (Collision.Collision.CollidePolygons): separating axes between two convex outlines.
+// A stand-in for the Farseer Physics library's polygon collision (Collision.Collision.CollidePolygons): separating axes between two convex outlines.
 using System.Collections.Generic;
 using FarseerPhysics.Common;
 using FarseerPhysics.Dynamics;

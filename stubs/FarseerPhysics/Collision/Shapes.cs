@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Physics library's Collision.Shapes: Shape, PolygonShape and CircleShape (a circle is handled as a 12-sided polygon).
+// A stand-in for the Farseer Physics library's Collision.Shapes: Shape, PolygonShape and CircleShape (a circle is handled as a 12-sided polygon).
 using System;
 using System.Collections.Generic;
 using FarseerPhysics.Common;

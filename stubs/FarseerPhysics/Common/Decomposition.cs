@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Physics library's Common.Decomposition: BayazitDecomposer and CDTDecomposer split a simple polygon into convex pieces (here by ear clipping, then merging).
+// A stand-in for the Farseer Physics library's Common.Decomposition: BayazitDecomposer and CDTDecomposer split a simple polygon into convex pieces (here by ear clipping, then merging).
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;

@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Physics library's Common.Vertices (a list of points forming a polygon) and Common.FixedArray2<T>.
+// A stand-in for the Farseer Physics library's Common.Vertices (a list of points forming a polygon) and Common.FixedArray2<T>.
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;

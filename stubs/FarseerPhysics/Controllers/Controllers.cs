@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Physics library's Controllers: Controller (run by the world each step) and the Unity port's WaterController.
+// A stand-in for the Farseer Physics library's Controllers: Controller (run by the world each step) and the Unity port's WaterController.
 using System;
 using FarseerPhysics.Collision;
 using FarseerPhysics.Dynamics;

@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Physics library's Dynamics.Body: a rigid body with a pose, velocity, mass from its fixtures and a list of contacts.
+// A stand-in for the Farseer Physics library's Dynamics.Body: a rigid body with a pose, velocity, mass from its fixtures and a list of contacts.
 using System;
 using System.Collections.Generic;
 using FarseerPhysics.Collision.Shapes;

@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Physics library's Dynamics.Contacts: Contact (one touching pair of fixtures) and ContactEdge (its entry in a body's ContactList).
+// A stand-in for the Farseer Physics library's Dynamics.Contacts: Contact (one touching pair of fixtures) and ContactEdge (its entry in a body's ContactList).
 using FarseerPhysics.Collision;
 using FarseerPhysics.Common;
 using Microsoft.Xna.Framework;

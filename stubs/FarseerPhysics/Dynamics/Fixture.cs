@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Physics library's Dynamics.Fixture (a shape attached to a body), Category (collision bits) and BodyType.
+// A stand-in for the Farseer Physics library's Dynamics.Fixture (a shape attached to a body), Category (collision bits) and BodyType.
 using System;
 using System.Collections.Generic;
 using FarseerPhysics.Collision;

@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Physics library's Dynamics.World: holds bodies, joints and controllers, steps them, finds contacts, casts rays and queries boxes.
+// A stand-in for the Farseer Physics library's Dynamics.World: holds bodies, joints and controllers, steps them, finds contacts, casts rays and queries boxes.
 using System;
 using System.Collections.Generic;
 using FarseerPhysics.Collision;

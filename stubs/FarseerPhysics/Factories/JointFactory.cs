@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Physics library's Factories.JointFactory: makes joints and adds them to the world.
+// A stand-in for the Farseer Physics library's Factories.JointFactory: makes joints and adds them to the world.
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Dynamics.Joints;
 using Microsoft.Xna.Framework;

@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Physics library's Dynamics.Joints.FarseerJoint, the base of all joints between two bodies.
+// A stand-in for the Farseer Physics library's Dynamics.Joints.FarseerJoint, the base of all joints between two bodies.
 using Microsoft.Xna.Framework;
 
 namespace FarseerPhysics.Dynamics.Joints

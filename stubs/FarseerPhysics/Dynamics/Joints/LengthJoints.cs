@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Physics library's Dynamics.Joints DistanceJoint, RopeJoint and PulleyJoint: joints that hold lengths between anchor points.
+// A stand-in for the Farseer Physics library's Dynamics.Joints DistanceJoint, RopeJoint and PulleyJoint: joints that hold lengths between anchor points.
 using Microsoft.Xna.Framework;
 
 namespace FarseerPhysics.Dynamics.Joints

@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Physics library's Dynamics.Joints.PrismaticJoint: body B slides along an axis fixed on body A, with a motor and travel limits.
+// A stand-in for the Farseer Physics library's Dynamics.Joints.PrismaticJoint: body B slides along an axis fixed on body A, with a motor and travel limits.
 using System;
 using FarseerPhysics.Common;
 using Microsoft.Xna.Framework;

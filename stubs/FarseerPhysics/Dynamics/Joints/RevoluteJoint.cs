@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Physics library's Dynamics.Joints.RevoluteJoint: body B turns about an anchor fixed on body A, with a motor and angle limits.
+// A stand-in for the Farseer Physics library's Dynamics.Joints.RevoluteJoint: body B turns about an anchor fixed on body A, with a motor and angle limits.
 using System;
 using FarseerPhysics.Common;
 using Microsoft.Xna.Framework;
