@@ -1,4 +1,4 @@
-// Stand-in for the Farseer Physics library's math helpers (Common.MathUtils), internal to the stand-in: cross products and rotations.
+// A stand-in for the Farseer Physics library's math helpers (Common.MathUtils), internal to the stand-in: cross products and rotations.
 using System;
 using Microsoft.Xna.Framework;
 
