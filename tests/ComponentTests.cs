@@ -193,6 +193,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ALevelChosenDuringTheMenusRevealStillLoads()
+        {
+            Play.Fresh();
+            Engine.LoadScene(Scenes.Loading);
+            Play.Until(() => Application.loadedLevelName == Scenes.Main, 600);
+            Material reveal = TransitionKit.instance.material;
+            Assert.True(Play.Until(() => reveal.GetFloat("_Progress") > 0.1f, 60));
+
+            TransitionKit.instance.transitionWithDelegate(new FadeColorTransition { nextScene = Scenes.Level });
+
+            Assert.True(Play.Until(() => Application.loadedLevelName == Scenes.Level, 120));
+            Assert.True(Play.Until(() => TransitionKit.instance.transitionKitCamera == null, 120));
+            Assert.Equal(0, Engine.exceptionCount);
+        }
+
+        [Fact]
         public void AWaterAreaPullsTheBodiesInsideItToItsFlowUntilDisabled()
         {
             Play.Fresh();

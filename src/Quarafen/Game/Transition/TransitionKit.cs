@@ -54,14 +54,20 @@ namespace Quarafen.Game.Transition
 			StartCoroutine (runTransition (transitionKitDelegate));
 		}
 
+		/// <summary>
+		/// Removes only its own camera, so a transition started meanwhile keeps its camera and material.
+		/// </summary>
 		private IEnumerator runTransition (TransitionKitDelegate transitionKitDelegate)
 		{
+			UnityEngine.Camera ownCamera = transitionKitCamera;
 			yield return StartCoroutine (transitionKitDelegate.onScreenObscured (this));
 
-			Destroy (transitionKitCamera.gameObject);
-			transitionKitCamera = null;
-			material = null;
-			displayMesh = null;
+			Destroy (ownCamera.gameObject);
+			if (transitionKitCamera == ownCamera) {
+				transitionKitCamera = null;
+				material = null;
+				displayMesh = null;
+			}
 
 			if (onTransitionComplete != null) {
 				onTransitionComplete ();
