@@ -97,14 +97,18 @@ public class MainInitialize : MonoBehaviour {
 				levelHolder.gameObject.SetActive(true);
 				levelHolder.InAnimation();
 
-				// Pages run from 0 to 7. The back arrow is hidden on the first page and the next
-				// arrow on the last.
+				// Pages run from 0 to 7. The back arrow comes in unless the page is the first, and
+				// the next arrow unless it is the last.
 				if(levelHolder.currentPage == 0 && backPage != null) {
 					backPage.OutAnimation(0.3f);
+				} else if(backPage != null) {
+					backPage.InAnimation(0.3f);
 				}
 				
 				if(levelHolder.currentPage == 7 && nextPage != null) {
 					nextPage.OutAnimation(0.3f);
+				} else if(nextPage != null) {
+					nextPage.InAnimation(0.3f);
 				}
 			});
 			StartCoroutine(waitTime);
@@ -115,6 +119,14 @@ public class MainInitialize : MonoBehaviour {
 		if(List != null) {
 			foreach(MainInOutAnimation item in List) {
 				item.OutAnimation(0.3f);
+			}
+
+			if(backPage != null) {
+				backPage.OutAnimation(0.3f);
+			}
+
+			if(nextPage != null) {
+				nextPage.OutAnimation(0.3f);
 			}
 
 			// The object stays active for 0.3 s so its out animation can play before it is

@@ -63,14 +63,20 @@ namespace Tests
             Assert.Equal(new Vector3(-3.5f, -2f, 0), levels.holderIndicator.transform.GetChild(8).localPosition);
             Assert.Equal(9, levels.holderIndicator.transform.childCount);
             Assert.Equal(new Vector3(-25, 0, 0), menu.backPage.transform.position);
+            Assert.Equal(new Vector3(15, 0, 0), menu.nextPage.transform.position);
 
             Play.Tap(menu, "OnBackClick");
             Play.Frames(25);
             Assert.False(levels.gameObject.activeSelf);
             Assert.Equal(new Vector3(0, -2, 0), menu.List[1].transform.position);
+            Assert.Equal(new Vector3(25, 0, 0), menu.nextPage.transform.position);
 
+            PlayerPrefs.SetInt("BREAKED_LEVEL_KEY", 8);
             Play.Tap(menu, "OnPlayClick");
             Play.Frames(45);
+            Assert.Equal(1, levels.currentPage);
+            Assert.Equal(new Vector3(-15, 0, 0), menu.backPage.transform.position);
+            Assert.Equal(new Vector3(15, 0, 0), menu.nextPage.transform.position);
             Play.Press(KeyCode.Escape);
             Play.Frames(25);
             Assert.False(levels.gameObject.activeSelf);
