@@ -50,7 +50,7 @@ public class LoadingInitialize : MonoBehaviour {
 		AdsManager adsManager = AdsManager.Instance;
 		ResourceManager resourceManager = ResourceManager.Instance;
 		if (adsManager != null && resourceManager != null) {
-			
+			resourceManager.hasAds = adsManager.isLoadedInterstitialAd;
 		}
 	}
 

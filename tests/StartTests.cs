@@ -27,6 +27,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ALoadedInterstitialEndsTheAdCheckBeforeItsTimeout()
+        {
+            Play.Fresh();
+            Engine.LoadScene(Scenes.Loading);
+            string output = Play.Output(() =>
+            {
+                Play.Frames(60);
+                AdsManager.Instance.isLoadedInterstitialAd = true;
+                Play.Until(() => Application.loadedLevelName == Scenes.Main, 60 * 10);
+            });
+
+            Assert.Contains("Has Ads", output);
+            Assert.DoesNotContain("TimeOut", output);
+        }
+
+        [Fact]
         public void PackageCheckRefusesTheStandInPhoneAndQuits()
         {
             Play.Fresh();
