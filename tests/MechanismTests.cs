@@ -350,6 +350,25 @@ namespace Tests
         }
 
         [Fact]
+        public void ARotatingMirrorRestsAtItsAngleWhileOffAndTurnsToItsOtherLimitWhileOn()
+        {
+            LevelBase level = Play.ToLevel(3);
+            RotMirror gate = Play.Find<RotMirror>();
+            Button button = new GameObject("Switch").AddComponent<Button>();
+            gate.refButton1 = button;
+            gate.initAngle = 30f;
+            gate.Setting();
+
+            Play.Frames(40);
+            Near(30f, gate.transform.rotation.eulerAngles.z, 0.5f);
+
+            button.isOn = true;
+            Play.Frames(40);
+            Near(300f, gate.transform.rotation.eulerAngles.z, 0.5f);
+            Assert.True(gate.onState.activeSelf);
+        }
+
+        [Fact]
         public void ABeamLightsOnlyAReceiverOfItsOwnColour()
         {
             LevelBase level = Play.ToLevel(3);

@@ -64,18 +64,18 @@ namespace Quarafen.Game.Model
 			switch( initDirection )
 			{
 				case Direction.Left:
-					// Limits are in radians while initAngle is in degrees from the inspector, so
-					// an initAngle of 0 gives Left a range of -pi/2 to 0.
-					upperLimit = 0.0f + initAngle;
-					lowerLimit = -Mathf.PI/2 + initAngle;
+					// Limits are in radians and initAngle is in degrees from the inspector, so it
+					// is converted; an initAngle of 0 gives Left a range of -pi/2 to 0.
+					upperLimit = 0.0f + initAngle * Mathf.Deg2Rad;
+					lowerLimit = -Mathf.PI/2 + initAngle * Mathf.Deg2Rad;
 					break;
 				case Direction.Right:
 					// Right starts turned a further 90 degrees; the body rotation then moves
 					// between initAngle and pi/2 plus initAngle.
 					angle.z = 90f + initAngle;
 					transform.rotation = Quaternion.Euler(angle);
-					upperLimit = Mathf.PI/2 + initAngle;
-					lowerLimit = 0.0f + initAngle;
+					upperLimit = Mathf.PI/2 + initAngle * Mathf.Deg2Rad;
+					lowerLimit = 0.0f + initAngle * Mathf.Deg2Rad;
 					break;
 			}
 			
