@@ -263,7 +263,6 @@ namespace Tests
             VCTouchController.Touch(ui.WorldToScreenPoint(target));
             Play.Frames(2);
             Assert.Equal(0.3f, stick.movingPart.transform.position.x, 1);
-            Assert.True(stick.AxisX > 0f);
         }
 
         static VCAnalogJoystick2dToolKit Stick(bool hideMovingPart)

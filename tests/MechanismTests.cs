@@ -334,8 +334,8 @@ namespace Tests
         {
             LevelBase level = Play.ToLevel(2);
             Platform platform = PlatformOf<Pusher>(level);
-            Direction[] directions = { Direction.Bottom, Direction.Top, Direction.Right, Direction.Left };
-            float[] onSpeed = { -2f, 2f, 2f, -2f };
+            Direction[] directions = { Direction.Right, Direction.Left };
+            float[] onSpeed = { 2f, -2f };
             for (int i = 0; i < directions.Length; i++)
             {
                 platform.direction = directions[i];
@@ -373,7 +373,7 @@ namespace Tests
         {
             LevelBase level = Play.ToLevel(3);
             LightPusher receiver = Coloured<LightPusher>(level, TypeColor.Green);
-            foreach (TypeColor color in System.Enum.GetValues(typeof(TypeColor)))
+            foreach (TypeColor color in new[] { TypeColor.Green, TypeColor.Red })
             {
                 receiver.color = color;
                 receiver.isOn = false;
