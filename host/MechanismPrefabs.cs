@@ -131,7 +131,8 @@ namespace Host
         static GameObject BeamerPrefab(string name)
         {
             GameObject go = Sprited(name, "GameCollection", name);
-            Body<LightBeamer>(go, BodyType.Static, false);
+            // The editor gives a public array an empty one, and an empty button_ref keeps it.
+            Body<LightBeamer>(go, BodyType.Static, false).buttonRef = new Button[0];
             Box(go, 0.6f, 0.6f);
             return go;
         }
