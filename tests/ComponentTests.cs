@@ -209,13 +209,12 @@ namespace Tests
         }
 
         [Fact]
-        public void AWaterAreaPullsTheBodiesInsideItToItsFlowUntilDisabled()
+        public void AWaterAreaFloatsLightBodiesSinksHeavyOnesAndPullsThemToItsFlowUntilDisabled()
         {
             Play.Fresh();
             new GameObject("World").AddComponent<FSWorldComponent>();
-            GameObject box = new GameObject("Box");
-            Prefabs.Box(box, 1, 1);
-            FarseerPhysics.Dynamics.Body body = box.AddComponent<FSBodyComponent>().PhysicsBody;
+            FarseerPhysics.Dynamics.Body light = Floater(0.5f, -3f);
+            FarseerPhysics.Dynamics.Body heavy = Floater(3f, 3f);
             FSWaterComponent water = new GameObject("Water").AddComponent<FSWaterComponent>();
             water.transform.position = new Vector3(30, 0, 0);
             water.StartPoint = new Vector2(-10, -10);
@@ -224,17 +223,28 @@ namespace Tests
             water.UpdateNewPosition();
             water.SetVelocity(new FVector2(3, 0));
             Play.Frames(30);
-            Assert.Equal(0f, body.LinearVelocity.X);
+            Assert.Equal(0f, light.LinearVelocity.X);
 
             water.transform.position = Vector3.zero;
             water.UpdateNewPosition();
+            light.LinearVelocity = heavy.LinearVelocity = FVector2.Zero;
             Play.Frames(30);
-            Assert.True(body.LinearVelocity.X > 1f);
+            Assert.True(light.LinearVelocity.X > 1f);
+            Assert.True(light.LinearVelocity.Y > 0f);
+            Assert.True(heavy.LinearVelocity.Y < 0f);
 
             water.gameObject.SetActive(false);
-            body.LinearVelocity = FVector2.Zero;
+            light.LinearVelocity = FVector2.Zero;
             Play.Frames(10);
-            Assert.Equal(0f, body.LinearVelocity.X);
+            Assert.Equal(0f, light.LinearVelocity.X);
+        }
+
+        static FarseerPhysics.Dynamics.Body Floater(float density, float x)
+        {
+            GameObject box = new GameObject("Box");
+            box.transform.position = new Vector3(x, 0, 0);
+            Prefabs.Box(box, 1, 1).Density = density;
+            return box.AddComponent<FSBodyComponent>().PhysicsBody;
         }
 
         [Fact]
@@ -246,7 +256,9 @@ namespace Tests
             Play.Frames(1);
             Assert.True(jump.upStateObject.activeSelf);
             UnityEngine.Camera ui = jump.colliderCamera;
-            VCTouchWrapper touch = VCTouchController.Touch(ui.WorldToScreenPoint(jump.transform.position));
+            Vector3 onScreen = ui.WorldToScreenPoint(jump.transform.position);
+            Assert.InRange(onScreen.x, 0f, Screen.width);
+            VCTouchWrapper touch = VCTouchController.Touch(onScreen);
             Play.Frames(1);
             Assert.True(jump.Pressed);
             Assert.False(jump.upStateObject.activeSelf);

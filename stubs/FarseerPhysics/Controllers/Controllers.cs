@@ -20,7 +20,7 @@ namespace FarseerPhysics.Controllers
     /// A body of water: each step calls preHandler, then, for each non-static body whose position is
     /// inside Container, calls handlerBody and pulls its velocity towards Velocity (the water's flow)
     /// by LinearDragCoefficient per second (its spin towards zero by RotationalDragCoefficient).
-    /// Density and Gravity are kept; there is no buoyancy.
+    /// Buoyancy lifts it by Density times the area of its shapes against Gravity.
     /// </summary>
     public class WaterController : Controller
     {
@@ -68,6 +68,16 @@ namespace FarseerPhysics.Controllers
                 {
                     handlerBody(body);
                 }
+                float area = 0f;
+                foreach (Fixture fixture in body.FixtureList)
+                {
+                    float shapeArea;
+                    FVector2 centroid;
+                    float inertia;
+                    fixture.Shape.ComputeMass(out shapeArea, out centroid, out inertia);
+                    area += shapeArea;
+                }
+                body.ApplyForce(Gravity * (-Density * area));
                 body.LinearVelocity += (Velocity - body.LinearVelocity) * linear;
                 body.AngularVelocity -= body.AngularVelocity * angular;
             }
