@@ -19,6 +19,8 @@ namespace Host
             main.AddComponent<CameraController>();
 
             GameObject ui = Camera("UICamera");
+            // Half the native 640 px height at 32 px per meter, so the A button at x = 15 is on screen.
+            ui.GetComponent<UnityEngine.Camera>().orthographicSize = 10;
             CameraUI hud = ui.AddComponent<CameraUI>();
             hud.buttonPause = Child(ui, "ButtonPause");
             hud.pauseController = Child(ui, "Pause");
