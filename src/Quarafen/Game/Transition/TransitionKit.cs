@@ -42,12 +42,7 @@ namespace Quarafen.Game.Transition
 			transitionKitCamera = cameraObject.AddComponent<UnityEngine.Camera> ();
 			transitionKitCamera.depth = float.MaxValue;
 
-			// A null mesh means the plain full-screen quad.
 			displayMesh = transitionKitDelegate.meshForDisplay ();
-			if (displayMesh == null) {
-				displayMesh = new Mesh ();
-				displayMesh.name = "Quad";
-			}
 			material = new Material (transitionKitDelegate.shaderForTransition ());
 			gameObject.getOrAddComponent<MeshRenderer> ().material = material;
 
