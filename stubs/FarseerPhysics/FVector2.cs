@@ -16,8 +16,6 @@ namespace Microsoft.Xna.Framework
 
         public static FVector2 Zero => new FVector2(0f, 0f);
 
-        public static FVector2 One => new FVector2(1f, 1f);
-
         public float Length() => (float)Math.Sqrt(X * X + Y * Y);
 
         public float LengthSquared() => X * X + Y * Y;

@@ -40,7 +40,6 @@ public class FSBodyComponent : MonoBehaviour
         body = new Body(FSWorldComponent.PhysicsWorld);
         body.UserFSBodyComponent = this;
         body.BodyType = Type;
-        body.IsBullet = isBullet;
         body.SetTransform(transform.position.Vector3ToFVector2(), transform.rotation.eulerAngles.z * Mathf.Deg2Rad);
         foreach (FSShapeComponent shape in Shapes(gameObject, new List<FSShapeComponent>()))
         {

@@ -277,7 +277,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { values[name] = value; }
         public float GetFloat(string name) { return values.ContainsKey(name) ? Convert.ToSingle(values[name]) : 0f; }
         public void SetInt(string name, int value) { values[name] = value; }
-        public int GetInt(string name) { return values.ContainsKey(name) ? Convert.ToInt32(values[name]) : 0; }
         public void SetVector(string name, Vector4 value) { values[name] = value; }
         public Vector4 GetVector(string name) { return values.ContainsKey(name) ? (Vector4)values[name] : Vector4.zero; }
         public void SetTexture(string name, Texture value) { values[name] = value; }
@@ -317,8 +316,6 @@ namespace UnityEngine
     {
         Skybox = 1,
         Color = 2,
-        SolidColor = 2,
-        Depth = 3,
         Nothing = 4
     }
 
@@ -388,7 +385,6 @@ namespace UnityEngine
     {
         Material instance;
 
-        public bool enabled = true;
         public string sortingLayerName = "Default";
         public int sortingOrder;
         public Material sharedMaterial;
@@ -419,13 +415,7 @@ namespace UnityEngine
     public enum TextAnchor
     {
         UpperLeft,
-        UpperCenter,
-        UpperRight,
-        MiddleLeft,
         MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
+        LowerLeft
     }
 }

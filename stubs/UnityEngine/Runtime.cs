@@ -53,7 +53,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         Escape = 27
     }
 
@@ -145,11 +144,8 @@ namespace UnityEngine
     {
         public const string PackageName = "org.standin.phone";
 
-        readonly string className;
-
         public AndroidJavaObject(string className, params object[] args)
         {
-            this.className = className;
         }
 
         public void Call(string methodName, params object[] args)

@@ -6,8 +6,7 @@ namespace Vectrosity
 {
     public enum LineType
     {
-        Continuous,
-        Discrete
+        Continuous
     }
 
     public class VectorLine

@@ -1,5 +1,5 @@
 // A stand-in for the Virtual Controls touch kit's analog joystick base: a moving part that follows a
-// captured touch within range of its origin, and the axes read from its offset.
+// captured touch within range of its origin.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,7 +10,7 @@ public abstract class VCAnalogJoystickBase : VCCollideableObject
     public bool measureDeltaRelativeToCenter;
     public bool positionAtTouchLocation;
     public bool hideMovingPart;
-    // How far, in world units, the moving part may go from its origin; that distance is axis 1.
+    // How far, in world units, the moving part may go from its origin.
     public float range = 1f;
 
     protected Vector3 _touchOrigin;
@@ -23,10 +23,6 @@ public abstract class VCAnalogJoystickBase : VCCollideableObject
     protected VCTouchWrapper _touch;
 
     bool initialized;
-
-    // From -1 to 1: the moving part's offset from its origin over range.
-    public float AxisX { get; protected set; }
-    public float AxisY { get; protected set; }
 
     protected override bool Init()
     {
@@ -52,7 +48,7 @@ public abstract class VCAnalogJoystickBase : VCCollideableObject
     }
 
     // Puts the moving part at its origin plus the touch's move from _touchOriginScreen (in world
-    // units, cut to range), and sets the axes from that offset.
+    // units, cut to range).
     protected virtual void UpdateDelta()
     {
         Vector3 from = _colliderCamera.ScreenToWorldPoint(_touchOriginScreen);
@@ -62,8 +58,6 @@ public abstract class VCAnalogJoystickBase : VCCollideableObject
         {
             offset = range > 0f ? offset * (range / offset.magnitude) : Vector2.zero;
         }
-        AxisX = range > 0f ? offset.x / range : 0f;
-        AxisY = range > 0f ? offset.y / range : 0f;
 
         Transform parent = movingPart.transform.parent;
         Vector3 origin = parent != null ? parent.TransformPoint(_movingPartOrigin) : _movingPartOrigin;
@@ -93,8 +87,6 @@ public abstract class VCAnalogJoystickBase : VCCollideableObject
         if (_touch != null && !_touch.Active)
         {
             _touch = null;
-            AxisX = 0f;
-            AxisY = 0f;
             SetPosition(movingPart, _movingPartOrigin);
         }
         if (_touch == null)

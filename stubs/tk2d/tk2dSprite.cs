@@ -8,14 +8,7 @@ public class tk2dBaseSprite : MonoBehaviour
     public enum Anchor
     {
         LowerLeft,
-        LowerCenter,
-        LowerRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        UpperLeft,
-        UpperCenter,
-        UpperRight
+        MiddleCenter
     }
 
     [SerializeField] tk2dSpriteCollectionData collection;
@@ -25,7 +18,6 @@ public class tk2dBaseSprite : MonoBehaviour
     public Vector3 scale = Vector3.one;
 
     public tk2dSpriteCollectionData Collection { get { return collection; } }
-    public int spriteId { get { return _spriteId; } }
 
     // Null while the sprite has no collection.
     public tk2dSpriteDefinition CurrentSprite { get { return GetCurrentSpriteDef(); } }

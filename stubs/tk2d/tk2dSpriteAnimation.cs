@@ -68,8 +68,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
     }
 
     public tk2dSpriteAnimationClip DefaultClip { get { return ClipById(defaultClipId); } }
-    public tk2dSpriteAnimationClip CurrentClip { get { return currentClip; } }
-    public int CurrentFrame { get { return currentFrame; } }
     public bool Playing { get { return playing; } }
     public tk2dBaseSprite Sprite { get { return GetComponent<tk2dBaseSprite>(); } }
 
@@ -112,11 +110,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
         return library != null ? library.GetClipIdByName(name) : -1;
     }
 
-    public tk2dSpriteAnimationClip GetClipByName(string name)
-    {
-        return ClipById(GetClipIdByName(name));
-    }
-
     public bool IsPlaying(string name)
     {
         return playing && currentClip != null && currentClip.name == name;
@@ -135,18 +128,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
     public void Play()
     {
         Play(DefaultClip);
-    }
-
-    // A missing name changes nothing.
-    public void Play(string name)
-    {
-        tk2dSpriteAnimationClip clip = GetClipByName(name);
-        if (clip == null)
-        {
-            Debug.Log("tk2dSpriteAnimator: no clip named " + name);
-            return;
-        }
-        Play(clip);
     }
 
     public void Play(tk2dSpriteAnimationClip clip)

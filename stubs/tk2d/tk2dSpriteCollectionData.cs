@@ -63,8 +63,6 @@ public class tk2dSpriteCollectionData : UnityEngine.Object
         return definitions[id];
     }
 
-    public int spriteCount { get { return definitions.Count; } }
-
     public void UnloadTextures()
     {
         texturesLoaded = false;

@@ -67,8 +67,6 @@ namespace FarseerPhysics.Collision.Shapes
             }
         }
 
-        public Vertices Vertices => new Vertices(_vertices);
-
         internal override List<FVector2> GetLocalPolygon() => _vertices;
     }
 
@@ -83,12 +81,6 @@ namespace FarseerPhysics.Collision.Shapes
         {
             Density = density;
             _radius = radius;
-        }
-
-        public float Radius
-        {
-            get { return _radius; }
-            set { _radius = value; _polygon = null; }
         }
 
         /// <summary>Centre offset in body coordinates.</summary>

@@ -1,5 +1,4 @@
 // A stand-in for the Farseer Physics library's Common.Vertices (a list of points forming a polygon) and Common.FixedArray2<T>.
-using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 
@@ -29,32 +28,10 @@ namespace FarseerPhysics.Common
         }
     }
 
-    /// <summary>Two values, reached as Value0/Value1 or by index 0 and 1.</summary>
+    /// <summary>Two values, reached as Value0/Value1.</summary>
     public struct FixedArray2<T>
     {
         public T Value0;
         public T Value1;
-
-        public T this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return Value0;
-                    case 1: return Value1;
-                    default: throw new IndexOutOfRangeException();
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: Value0 = value; break;
-                    case 1: Value1 = value; break;
-                    default: throw new IndexOutOfRangeException();
-                }
-            }
-        }
     }
 }

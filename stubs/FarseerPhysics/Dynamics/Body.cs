@@ -86,8 +86,6 @@ namespace FarseerPhysics.Dynamics
             }
         }
 
-        public bool IsBullet { get; set; }
-
         public bool FixedRotation
         {
             get { return _fixedRotation; }
