@@ -352,7 +352,7 @@ namespace Tests
         [Fact]
         public void ARotatingMirrorRestsAtItsAngleWhileOffAndTurnsToItsOtherLimitWhileOn()
         {
-            LevelBase level = Play.ToLevel(3);
+            Play.ToLevel(3);
             RotMirror gate = Play.Find<RotMirror>();
             Button button = new GameObject("Switch").AddComponent<Button>();
             gate.refButton1 = button;
