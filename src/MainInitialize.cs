@@ -70,7 +70,7 @@ public class MainInitialize : MonoBehaviour {
 	void Update() {
 		// WindowsEditor is included so Escape can be tested in the editor.
 		if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.WindowsEditor) {
-			if (Input.GetKey (KeyCode.Escape)) {
+			if (Input.GetKeyDown (KeyCode.Escape)) {
 				Debug.Log ("KeyCode.Escape");
 				if (levelHolder != null) {
 					// While the level pages are open, Back closes them. Otherwise the game exits.

@@ -77,9 +77,14 @@ namespace Tests
             Assert.Equal(1, levels.currentPage);
             Assert.Equal(new Vector3(-15, 0, 0), menu.backPage.transform.position);
             Assert.Equal(new Vector3(15, 0, 0), menu.nextPage.transform.position);
-            Play.Press(KeyCode.Escape);
-            Play.Frames(25);
+            string held = Play.Output(() =>
+            {
+                Input.SetKey(KeyCode.Escape, true);
+                Play.Frames(40);
+                Input.SetKey(KeyCode.Escape, false);
+            });
             Assert.False(levels.gameObject.activeSelf);
+            Assert.DoesNotContain("ExitGame", held);
 
             string output = Play.Output(() => Play.Press(KeyCode.Escape));
             Assert.Contains("Android: ExitGame()", output);

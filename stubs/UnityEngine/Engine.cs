@@ -120,6 +120,7 @@ namespace UnityEngine
             phase++;
             ResumeCoroutines(true);
             GUI.clicks.Clear();
+            Input.EndFrame();
             DestroyQueued();
             if (sceneToLoad != null)
             {

@@ -59,16 +59,22 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
+
+        // True only in the frame that follows the key going down.
+        public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key); }
 
         // Pressed or released by the host or a test.
         public static void SetKey(KeyCode key, bool down)
         {
-            if (down) held.Add(key); else held.Remove(key);
+            if (down) { if (held.Add(key)) pressed.Add(key); } else held.Remove(key);
         }
 
-        internal static void Clear() { held.Clear(); }
+        internal static void EndFrame() { pressed.Clear(); }
+
+        internal static void Clear() { held.Clear(); pressed.Clear(); }
     }
 
     public static class Screen
