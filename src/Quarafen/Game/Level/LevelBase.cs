@@ -936,8 +936,9 @@ namespace Quarafen.Game.Level
 					newSquare.transform.parent = this.transform;
 				}
 				// Only codes 1 and -1 to -4 form the ground outline. River cells get their own
-				// bodies above, and diamonds get no ground at all.
-				if (value <= 1 && value != 0) {
+				// bodies above, and diamonds get no ground at all. The top-left cell, scanned last,
+				// always comes in, so that the last batch is built whatever that cell holds.
+				if ((value <= 1 && value != 0) || (rowIndex == 0 && colIndex == 0)) {
 					List<ClipperLib.IntPoint> addedItem = null;
 					switch (value) {
 					case 1:
@@ -1630,7 +1631,7 @@ namespace Quarafen.Game.Level
 						_movingBox = goMovingBox.getOrAddComponent<MovingBox> ();
 						_movingBox.direction = Direction.Right;
 					} else {
-						goMovingBox = Instantiate (prefabMovingMirror, new Vector3 (_xPos, _yPos, 0.0f), Quaternion.AngleAxis (90.0f, Vector3.forward)) as GameObject;
+						goMovingBox = Instantiate (prefabMovingBox, new Vector3 (_xPos, _yPos, 0.0f), Quaternion.AngleAxis (90.0f, Vector3.forward)) as GameObject;
 						_movingBox = goMovingBox.getOrAddComponent<MovingBox> ();
 						_movingBox.direction = Direction.Left;
 					}
@@ -1652,7 +1653,7 @@ namespace Quarafen.Game.Level
 						_movingBox = goMovingBox.getOrAddComponent<MovingBox> ();
 						_movingBox.direction = Direction.Right;
 					} else {
-						goMovingBox = Instantiate (prefabMovingMirror, new Vector3 (_xPos, _yPos, 0.0f), Quaternion.AngleAxis (90.0f, Vector3.forward)) as GameObject;
+						goMovingBox = Instantiate (prefabMovingBox2, new Vector3 (_xPos, _yPos, 0.0f), Quaternion.AngleAxis (90.0f, Vector3.forward)) as GameObject;
 						_movingBox = goMovingBox.getOrAddComponent<MovingBox> ();
 						_movingBox.direction = Direction.Left;
 					}
@@ -1679,8 +1680,8 @@ namespace Quarafen.Game.Level
 					case 5:
 						goWindMaker = Instantiate (prefabWindMaker05, new Vector3 (_xPos, _yPos, 0.0f), Quaternion.AngleAxis (0.0f, Vector3.forward)) as GameObject;
 						_windMaker = goWindMaker.getOrAddComponent<WindMaker> ();
-						_windMaker.color = TypeColor.Purple;
-						_windMaker.mirrorColor = TypeColor.Purple;
+						_windMaker.color = TypeColor.Blue;
+						_windMaker.mirrorColor = TypeColor.Blue;
 						break;
 					}
 					_windMaker.idObject = (int)itemJsonData ["id"];
