@@ -230,16 +230,16 @@ public class ResourceManager : MonoBehaviour
 						_collectionData = null;
 					}
 				}
-				percent += 100.0f / lengthOfKey;
+				percent = 100.0f * (count + 1) / lengthOfKey;
             }
             else
             {
                 Debug.Log("Exist Collection ---" + currentKey);
-                percent += 100.0f / lengthOfKey;
+                percent = 100.0f * (count + 1) / lengthOfKey;
             }
             
-            // Both branches add one slice, even for a key whose asset failed to load, so percent
-            // sums to about 100 after the last key. The clamp caps any float overshoot.
+            // Both branches count one slice, even for a key whose asset failed to load, so percent
+            // is exactly 100 after the last key.
             updatePercent = Mathf.Clamp(percent, 0, MAX_PERCENT);
             if (oldPercent != updatePercent)
             {
@@ -326,12 +326,12 @@ public class ResourceManager : MonoBehaviour
                         _collectionData = null;
                     }
                 }
-                percent += 100.0f / lengthOfKey;
+                percent = 100.0f * (count + 1) / lengthOfKey;
             }
             else
             {
                 Debug.Log("Exist Collection ---" + currentKey);
-                percent += 100.0f / lengthOfKey;
+                percent = 100.0f * (count + 1) / lengthOfKey;
             }
 
             updatePercent = Mathf.Clamp(percent, 0, MAX_PERCENT);

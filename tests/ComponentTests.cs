@@ -157,6 +157,11 @@ namespace Tests
             }
             Assert.Equal(1, finished);
             Assert.Equal(1f, cache.progressBar.Value);
+
+            // Six slices of 100/6 added one by one would fall short of 100.
+            Play.Find<MainInitialize>().StartCoroutine(cache.LoadingJobWithAds(new[] { "MainCollection", "A", "B", "C", "D", "E" }, 0f, null, 0f, 0f));
+            Play.Frames(60);
+            Assert.Equal(2, finished);
         }
 
         [Fact]
