@@ -78,13 +78,13 @@ namespace Quarafen.Game.Model
 
 		/// <summary>
 		/// Runs once per frame after yield; a receiver of matching colour is switched on, any other
-		/// final hit switches all buttonRef off.
+		/// final hit, or none, switches all buttonRef off.
 		/// </summary>
 		private IEnumerator checkLastChild() {
 			while (true) {
 				yield return null;
-				if (buttonRef != null && lastObj != null) {
-					NodeObject finalChild = lastObj.GetComponent<NodeObject>();
+				if (buttonRef != null) {
+					NodeObject finalChild = lastObj != null ? lastObj.GetComponent<NodeObject>() : null;
 					if (finalChild != null) {
 						if (finalChild is LightPusher) {
 							LightPusher _finalPusher = finalChild as LightPusher;
@@ -146,8 +146,8 @@ namespace Quarafen.Game.Model
 			}
 
 			float _fraction = 1;
-			// Keeps bouncing while each hit is a mirror; the loop ends on the first non-mirror hit
-			// or on no hit at all.
+			// Keeps bouncing while each hit is a mirror; the loop ends on the first non-mirror hit,
+			// on no hit at all, or once the path fills the line's points.
 			do {
 				_fixture = FSWorldComponent.PhysicsWorld.RayCastOne(_lightStart, _lightEnd);
 				if (_fixture != null) {
@@ -180,13 +180,14 @@ namespace Quarafen.Game.Model
 					listOfIntersect.Add(_lightIntersect);
 				}
 				else {
+					lastObj = null;
 					_end = true;
 				}
-			} while(!_end);
+			} while(!_end && listOfIntersect.Count < listPoint.Length);
 
 			// Unused slots repeat the last hit point, giving zero-length segments, so the line
 			// always has exactly 18 points.
-			if (listOfIntersect.Count < listPoint.Length) {
+			if (listOfIntersect.Count <= listPoint.Length) {
 				for (int i = 0; i < listPoint.Length; i++) {
 					listPoint[i] = listOfIntersect[listOfIntersect.Count - 1].FVector2ToVector3();
 				}
