@@ -34,9 +34,8 @@ public class AnimatorObserver : BaseObserver
 	{
 		animationName = _name;
 		var animator = ResourceManager.Instance.SetAnimatorSprite(gameObject, collectionName, animationLib, _name);
-		if (_isPlay) 
+		if (_isPlay && animator != null) 
 		{
-			// Throws if SetAnimatorSprite returns null, as StartEvent guards against.
 			animator.Play();
 		}
 	}

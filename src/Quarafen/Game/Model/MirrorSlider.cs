@@ -86,6 +86,9 @@ namespace Quarafen.Game.Model
 					}
 				}
 			}
+			if (sliderJoint == null) {
+				return;
+			}
 			// The motor is zeroed each frame so the track stops as soon as the player stops
 			// pushing.
 			sliderJoint.SetMotorSpeed(0);

@@ -586,7 +586,10 @@ namespace Quarafen.Game.Model
                 holderMc[2].SetActive(false);
                 holderMc[3].SetActive(false);
                 holderMc[4].SetActive(false);
-                deadMc.SetActive(false);
+                if(deadMc != null)
+                {
+                    deadMc.SetActive(false);
+                }
             }
         }
 
