@@ -175,8 +175,8 @@ public class CameraUI : MonoBehaviour {
         if (breakedLevel == GameConfig.currentLevelId) {
 			breakedLevel++;
 
-            // The saved value never goes past 35. Finishing level 34 makes breakedLevel 36, which
-            // is not saved and sends the player to Main instead.
+            // The saved value never goes past 35. Finishing the last level (id 34) makes
+            // breakedLevel 36, which is not saved and sends the player to Main instead.
             if (breakedLevel <= 35) {
                 PlayerPrefs.SetInt ("BREAKED_LEVEL_KEY", breakedLevel);	
             }

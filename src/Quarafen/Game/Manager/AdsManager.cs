@@ -67,9 +67,12 @@ namespace Quarafen.Game.Manager
 		{
 			string adUnitId = "YOUR_INTERSTITIAL_AD_UNIT_ID";
 
-			// A new interstitial is built only while none is marked loaded. The loaded handler
-			// sets the flag.
+			// A new interstitial is built only while none is marked loaded, and the one it
+			// replaces is destroyed. The loaded handler sets the flag.
 			if (!isLoadedInterstitialAd) {
+				if (interstitialAd != null) {
+					interstitialAd.Destroy ();
+				}
 				interstitialAd = new InterstitialAd (adUnitId);
 				interstitialAd.OnAdLoaded += this.interstitial_AdLoaded;
 				interstitialAd.OnAdFailedToLoad += this.interstitial_AdFailedToLoad;

@@ -34,7 +34,7 @@ namespace Quarafen.Game.Model
             {
                 
                 ContactEdge edge = fsBody.PhysicsBody.ContactList;
-                while (edge != null)
+                while (edge != null && !isCollected)
                 {
                     if (edge.Contact.IsTouching() && edge.Contact.Enabled)
                     {

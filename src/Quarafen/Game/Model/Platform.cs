@@ -46,8 +46,8 @@ namespace Quarafen.Game.Model
             }
         }
         /// <summary>
-        /// Sets up the joint as the platform's resting state: Bottom and Right drive the motor
-        /// toward positive speed, Top and Left toward negative, and UpdateEvent reverses each of
+        /// Sets up the joint as the platform's resting state: Bottom and Left drive the motor
+        /// toward positive speed, Top and Right toward negative, and UpdateEvent reverses each of
         /// these while isOn.
         /// </summary>
         public override void Setting()
@@ -92,7 +92,7 @@ namespace Quarafen.Game.Model
                         joint.worldAxis = new Vector2(1, 0);
                         joint.maxMotorForce = 500F;
                         joint.enableMotor = true;
-                        joint.motorSpeed = SPEED;
+                        joint.motorSpeed = -SPEED;
                     }
                 break;
                 case Direction.Left:
@@ -105,7 +105,7 @@ namespace Quarafen.Game.Model
                         joint.worldAxis = new Vector2(1, 0);
                         joint.maxMotorForce = 500F;
                         joint.enableMotor = true;
-                        joint.motorSpeed = -SPEED;
+                        joint.motorSpeed = SPEED;
                     }
                 break;
 

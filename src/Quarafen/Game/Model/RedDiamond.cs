@@ -33,9 +33,9 @@ namespace Quarafen.Game.Model
 			base.UpdateEvent();
 			if (!isCollected)
 			{
-				// Walks every contact of this body each frame; only touching, enabled contacts
-				// with a Player count.
-				for( ContactEdge c = fsBody.PhysicsBody.ContactList; c != null; c = c.Next )
+				// Walks the contacts of this body each frame until collected; only touching,
+				// enabled contacts with a Player count.
+				for( ContactEdge c = fsBody.PhysicsBody.ContactList; c != null && !isCollected; c = c.Next )
 				{
 					if (c.Contact.IsTouching() && c.Contact.Enabled && c.Other.UserData is Player)
 	        		{

@@ -286,19 +286,19 @@ namespace Quarafen.Game.Model
 					{
 						case Direction.Top:
 							// Push falls off with distance to the far edge, capped at 0.4; Bottom
-							// measures to the upper bound, which is the fan end.
+							// measures to the lower bound, its far edge.
 							force = new FVector2(0f, Mathf.Min(1f / Mathf.Abs(body.Position.Y - aabb.UpperBound.Y), 0.4f));
 							break;
 						case Direction.Bottom:
-							force = new FVector2(0f, -Mathf.Min(1f / Mathf.Abs(body.Position.Y - aabb.UpperBound.Y), 0.4f));
+							force = new FVector2(0f, -Mathf.Min(1f / Mathf.Abs(body.Position.Y - aabb.LowerBound.Y), 0.4f));
 							break;
 						case Direction.Left:
-							// For Left and Right the lower bound is used; for Left that is the far
-							// edge, for Right the fan end.
+							// Left measures to the lower bound and Right to the upper bound, each
+							// its far edge.
 							force = new FVector2(-Mathf.Min(1f / Mathf.Abs(body.Position.X - aabb.LowerBound.X), 0.4f), 0f);
 							break;
 						case Direction.Right:
-							force = new FVector2(Mathf.Min(1f / Mathf.Abs(body.Position.X - aabb.LowerBound.X), 0.4f), 0f);
+							force = new FVector2(Mathf.Min(1f / Mathf.Abs(body.Position.X - aabb.UpperBound.X), 0.4f), 0f);
 							break;
 					}
 					
