@@ -29,12 +29,12 @@ namespace Quarafen.Game.Model
         {
             base.UpdateEvent();
             // The outer check skips the scan once collected. The inner check stops a second
-            // matching contact in the same frame from counting twice.
+            // matching contact in the same frame from counting or sounding twice.
             if (!isCollected)
             {
                 
                 ContactEdge edge = fsBody.PhysicsBody.ContactList;
-                while (edge != null && !isCollected)
+                while (edge != null)
                 {
                     if (edge.Contact.IsTouching() && edge.Contact.Enabled)
                     {
@@ -50,18 +50,17 @@ namespace Quarafen.Game.Model
                                     int newDiamond = lv.collectedBlueDiamond + 1;
                                     lv.SetCollectedBlue(newDiamond);
 
+                                    // The pickup sound is skipped when no SoundKit instance exists.
+                                    if (SoundKit.instance != null)
+                                    {
+                                        SoundKit.instance.playOneShot(SoundPool.Instance.diamond, 1f);
+                                    }
                                 }
                                 isCollected = true;
 
                                 if (spriteRef != null)
                                 {
                                     spriteRef.SetActive(false);
-                                }
-
-                                // The pickup sound is skipped when no SoundKit instance exists.
-                                if (SoundKit.instance != null)
-                                {
-                                    SoundKit.instance.playOneShot(SoundPool.Instance.diamond, 1f);
                                 }
 
                             }

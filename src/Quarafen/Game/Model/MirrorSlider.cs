@@ -57,7 +57,7 @@ namespace Quarafen.Game.Model
 
 		public override void UpdateEvent() {
 			base.UpdateEvent();
-			if (fsBody == null) {
+			if (fsBody == null || sliderJoint == null) {
 				return;
 			}
 			LevelBase _levelGame = LevelBase.Instance;
@@ -85,9 +85,6 @@ namespace Quarafen.Game.Model
 						bodyB.PhysicsBody.SetTransform(bodyB.PhysicsBody.Position, _rad + radB);
 					}
 				}
-			}
-			if (sliderJoint == null) {
-				return;
 			}
 			// The motor is zeroed each frame so the track stops as soon as the player stops
 			// pushing.

@@ -33,9 +33,9 @@ namespace Quarafen.Game.Model
 			base.UpdateEvent();
 			if (!isCollected)
 			{
-				// Walks the contacts of this body each frame until collected; only touching,
-				// enabled contacts with a Player count.
-				for( ContactEdge c = fsBody.PhysicsBody.ContactList; c != null && !isCollected; c = c.Next )
+				// Walks every contact of this body each frame; only touching, enabled contacts
+				// with a Player count.
+				for( ContactEdge c = fsBody.PhysicsBody.ContactList; c != null; c = c.Next )
 				{
 					if (c.Contact.IsTouching() && c.Contact.Enabled && c.Other.UserData is Player)
 	        		{
@@ -43,23 +43,23 @@ namespace Quarafen.Game.Model
 	            		Player obj = (Player)c.Other.UserData;
 	            		if (obj != null && obj.isFireBoy)
 						{
-							// Guards the counter so several touching contacts in one step add only
-							// one.
+							// Guards the counter and the sound so several touching contacts in one
+							// step add and play only once.
 							if (!isCollected) 
 							{
 								int collected = LevelBase.Instance.collectedRedDiamond;
 								collected += 1;
 								LevelBase.Instance.SetCollectedRed(collected);
+
+								if (SoundKit.instance != null)
+								{
+									SoundKit.instance.playOneShot(SoundPool.Instance.diamond, 1.0f);
+								}
 							}
 							isCollected = true;
 							if (spriteRef != null)
 							{
 								spriteRef.SetActive(false);
-							}
-							
-							if (SoundKit.instance != null)
-							{
-								SoundKit.instance.playOneShot(SoundPool.Instance.diamond, 1.0f);
 							}
 						}
 	        		}
