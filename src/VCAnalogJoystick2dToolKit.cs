@@ -32,7 +32,7 @@ public class VCAnalogJoystick2dToolKit : VCAnalogJoystickBase {
 	{
 		Debug.Log("InitOriginValues _colliderCamera: " + _colliderCamera.name);
 		_touchOrigin = _colliderCamera.WorldToViewportPoint(movingPart.transform.position);
-		_touchOriginScreen = (Vector2)_colliderCamera.WorldToScreenPoint(movingPart.transform.position);
+		_touchOriginScreen = _colliderCamera.WorldToScreenPoint(movingPart.transform.position);
 		_movingPartOrigin = movingPart.transform.localPosition;
 	}
 	
@@ -50,7 +50,7 @@ public class VCAnalogJoystick2dToolKit : VCAnalogJoystickBase {
 		if (measureDeltaRelativeToCenter) 
 		{	
 			_touchOrigin = movingPart.transform.position;
-			_touchOriginScreen = (Vector2)_colliderCamera.WorldToScreenPoint(movingPart.transform.position);
+			_touchOriginScreen = _colliderCamera.WorldToScreenPoint(movingPart.transform.position);
 		} 
 		else 
 		{		

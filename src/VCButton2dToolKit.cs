@@ -22,11 +22,11 @@ public class VCButton2dToolKit : VCButtonWithBehaviours {
 	protected override void ShowPressedState(bool pressed) 
 	{
 		if (pressed) {
-			if (_upBehaviour != null) ((Behaviour)_upBehaviour).gameObject.SetActive(false);
-			if (_pressedBehavior != null) ((Behaviour)_pressedBehavior).gameObject.SetActive(true);
+			if (_upBehaviour != null) _upBehaviour.gameObject.SetActive(false);
+			if (_pressedBehavior != null) _pressedBehavior.gameObject.SetActive(true);
 		} else {
-			if (_upBehaviour != null) ((Behaviour)_upBehaviour).gameObject.SetActive(true);
-			if (_pressedBehavior != null) ((Behaviour)_pressedBehavior).gameObject.SetActive(false);
+			if (_upBehaviour != null) _upBehaviour.gameObject.SetActive(true);
+			if (_pressedBehavior != null) _pressedBehavior.gameObject.SetActive(false);
 		}
 	}
 	

@@ -320,10 +320,10 @@ namespace Quarafen.Game.Level
 			// aspect ratio. Example: native height 640 on a 1920 by 1080 screen gives sw 0.5926
 			// and swidth 1137.8. At 32 pixels per meter and zoom 1, the view is 20 by about 35.6
 			// units.
-			float sw = (float)tk2dCamera.Instance.nativeResolutionHeight * 1.0f / Screen.height;
-			float swidth = (float)Screen.width * sw;
+			float sw = tk2dCamera.Instance.nativeResolutionHeight * 1.0f / Screen.height;
+			float swidth = Screen.width * sw;
 			{
-				orgCameraHeight = (float)tk2dCamera.Instance.nativeResolutionHeight / (tk2dCamera.Instance.CameraSettings.orthographicPixelsPerMeter * zoomFactor);
+				orgCameraHeight = tk2dCamera.Instance.nativeResolutionHeight / (tk2dCamera.Instance.CameraSettings.orthographicPixelsPerMeter * zoomFactor);
 				orgCameraWidth = swidth / (tk2dCamera.Instance.CameraSettings.orthographicPixelsPerMeter * zoomFactor);
 			}
 			cameraHeight = orgCameraHeight;
@@ -1337,32 +1337,32 @@ namespace Quarafen.Game.Level
 					}
 					switch ((int)itemJsonData ["color"]) {
 					case 6:
-						goPlatform = Instantiate (prefabPlatform06, new Vector3 (_xPos, _yPos, 0.0f), Quaternion.AngleAxis ((float)rotation, Vector3.forward)) as GameObject;
+						goPlatform = Instantiate (prefabPlatform06, new Vector3 (_xPos, _yPos, 0.0f), Quaternion.AngleAxis (rotation, Vector3.forward)) as GameObject;
 						goPlatform.transform.localScale = new Vector3 (goPlatform.transform.localScale.x, size, 0.0f);
 
 						break;
 					case 2:
-						goPlatform = Instantiate (prefabPlatform02, new Vector3 (_xPos, _yPos, 0.0f), Quaternion.AngleAxis ((float)rotation, Vector3.forward)) as GameObject;
+						goPlatform = Instantiate (prefabPlatform02, new Vector3 (_xPos, _yPos, 0.0f), Quaternion.AngleAxis (rotation, Vector3.forward)) as GameObject;
 
 						goPlatform.transform.localScale = new Vector3 (goPlatform.transform.localScale.x, size, 0.0f);
 						break;
 					case 3:
-						goPlatform = Instantiate (prefabPlatform03, new Vector3 (_xPos, _yPos, 0.0f), Quaternion.AngleAxis ((float)rotation, Vector3.forward)) as GameObject;
+						goPlatform = Instantiate (prefabPlatform03, new Vector3 (_xPos, _yPos, 0.0f), Quaternion.AngleAxis (rotation, Vector3.forward)) as GameObject;
 
 						goPlatform.transform.localScale = new Vector3 (goPlatform.transform.localScale.x, size, 0.0f);
 						break;
 					case 4:
-						goPlatform = Instantiate (prefabPlatform04, new Vector3 (_xPos, _yPos, 0.0f), Quaternion.AngleAxis ((float)rotation, Vector3.forward)) as GameObject;
+						goPlatform = Instantiate (prefabPlatform04, new Vector3 (_xPos, _yPos, 0.0f), Quaternion.AngleAxis (rotation, Vector3.forward)) as GameObject;
 
 						goPlatform.transform.localScale = new Vector3 (goPlatform.transform.localScale.x, size, 0.0f);
 						break;
 					case 5:
-						goPlatform = Instantiate (prefabPlatform05, new Vector3 (_xPos, _yPos, 0.0f), Quaternion.AngleAxis ((float)rotation, Vector3.forward)) as GameObject;
+						goPlatform = Instantiate (prefabPlatform05, new Vector3 (_xPos, _yPos, 0.0f), Quaternion.AngleAxis (rotation, Vector3.forward)) as GameObject;
 
 						goPlatform.transform.localScale = new Vector3 (goPlatform.transform.localScale.x, size, 0.0f);
 						break;
 					case 1:
-						goPlatform = Instantiate (prefabPlatform01, new Vector3 (_xPos, _yPos, 0.0f), Quaternion.AngleAxis ((float)rotation, Vector3.forward)) as GameObject;
+						goPlatform = Instantiate (prefabPlatform01, new Vector3 (_xPos, _yPos, 0.0f), Quaternion.AngleAxis (rotation, Vector3.forward)) as GameObject;
 					
 						goPlatform.transform.localScale = new Vector3 (goPlatform.transform.localScale.x, size, 0.0f);
 						break;

@@ -304,8 +304,8 @@ namespace Quarafen.Game.Model
 					
 					// Box span times 10 plus a pulse from 0 to 32, e.g. span 1.4 gives between 14
 					// and 46.
-					force.X = force.X * (Mathf.Abs(aabb.UpperBound.X - aabb.LowerBound.X) * 10f + FORCE_SCALE * (Mathf.Sin((float)(timeCount / FORCE_LEN)) + 1f));
-					force.Y = force.Y * (Mathf.Abs(aabb.UpperBound.Y - aabb.LowerBound.Y) * 10f + FORCE_SCALE * (Mathf.Sin((float)(timeCount / FORCE_LEN)) + 1f));
+					force.X = force.X * (Mathf.Abs(aabb.UpperBound.X - aabb.LowerBound.X) * 10f + FORCE_SCALE * (Mathf.Sin(timeCount / FORCE_LEN) + 1f));
+					force.Y = force.Y * (Mathf.Abs(aabb.UpperBound.Y - aabb.LowerBound.Y) * 10f + FORCE_SCALE * (Mathf.Sin(timeCount / FORCE_LEN) + 1f));
 					body.ApplyForce(force);
 					// Damps velocity by 5 percent each frame so pushed players settle instead of
 					// speeding up.

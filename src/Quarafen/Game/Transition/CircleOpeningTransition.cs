@@ -51,7 +51,7 @@ namespace Quarafen.Game.Transition
 
 		public Shader shaderForTransition()
 		{
-			return Shader.Find("Quarafen/Transitions/CircleOpening") as Shader;
+			return Shader.Find("Quarafen/Transitions/CircleOpening");
 		}
 
 
@@ -86,7 +86,7 @@ namespace Quarafen.Game.Transition
 			Texture2D nextTexture = this.captureScreen();
 			nextTexture.name = "screen2";
 
-			transitionKit.material.SetTexture("_NextTex", nextTexture as Texture);
+			transitionKit.material.SetTexture("_NextTex", nextTexture);
 
 			yield return transitionKit.StartCoroutine(transitionKit.tickProgressPropertyInMaterial(duration, false));
 		}

@@ -52,7 +52,7 @@ namespace Quarafen.Game.Transition
 
         public Shader shaderForTransition()
         {
-            return Shader.Find("Quarafen/Transitions/CrossHatch") as Shader;
+            return Shader.Find("Quarafen/Transitions/CrossHatch");
         }
 
 
@@ -84,7 +84,7 @@ namespace Quarafen.Game.Transition
             Texture2D nextTexture = this.captureScreen();
             nextTexture.name = "screen2";
 
-            transitionKit.material.SetTexture("_NextTex", nextTexture as Texture);
+            transitionKit.material.SetTexture("_NextTex", nextTexture);
 
 
 

@@ -53,7 +53,7 @@ namespace Quarafen.Game.Transition
         {
             // Shader.Find returns null when the shader is not in the build, so it must be included
             // there.
-            return Shader.Find("Quarafen/Transitions/CrossZoom") as Shader;
+            return Shader.Find("Quarafen/Transitions/CrossZoom");
         }
 
 
@@ -83,7 +83,7 @@ namespace Quarafen.Game.Transition
             Texture2D nextTexture = this.captureScreen();
             nextTexture.name = "screen2";
 
-            transitionKit.material.SetTexture("_NextTex", nextTexture as Texture);
+            transitionKit.material.SetTexture("_NextTex", nextTexture);
 
             yield return transitionKit.StartCoroutine(transitionKit.tickProgressPropertyInMaterial(duration, false));
         }

@@ -53,7 +53,7 @@ namespace Quarafen.Game.Transition
 
         public Shader shaderForTransition()
         {
-            return Shader.Find("Quarafen/Transitions/DirectionalWipe") as Shader;
+            return Shader.Find("Quarafen/Transitions/DirectionalWipe");
         }
 
 
@@ -85,7 +85,7 @@ namespace Quarafen.Game.Transition
             Texture2D nextTexture = this.captureScreen();
             nextTexture.name = "screen2";
 
-            transitionKit.material.SetTexture("_NextTex", nextTexture as Texture);
+            transitionKit.material.SetTexture("_NextTex", nextTexture);
 
             // Progress runs over duration seconds, which is 0.5 by default.
             yield return transitionKit.StartCoroutine(transitionKit.tickProgressPropertyInMaterial(duration, false));

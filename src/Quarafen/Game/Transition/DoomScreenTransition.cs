@@ -57,7 +57,7 @@ namespace Quarafen.Game.Transition
 
         public Shader shaderForTransition()
         {
-            return Shader.Find("Quarafen/Transitions/DoomScreen") as Shader;
+            return Shader.Find("Quarafen/Transitions/DoomScreen");
         }
 
 
@@ -91,7 +91,7 @@ namespace Quarafen.Game.Transition
             Texture2D nextTexture = this.captureScreen();
             nextTexture.name = "screen2";
 
-            transitionKit.material.SetTexture("_NextTex", nextTexture as Texture);
+            transitionKit.material.SetTexture("_NextTex", nextTexture);
 
             yield return transitionKit.StartCoroutine(transitionKit.tickProgressPropertyInMaterial(duration, false));
         }

@@ -58,7 +58,7 @@ namespace Quarafen.Game.Transition
 
         public Shader shaderForTransition()
         {
-            return Shader.Find("Quarafen/Transitions/FadeTextureFlash") as Shader;
+            return Shader.Find("Quarafen/Transitions/FadeTextureFlash");
         }
 
 
@@ -93,7 +93,7 @@ namespace Quarafen.Game.Transition
             Texture2D nextTexture = this.captureScreen();
             nextTexture.name = "screen2";
 
-            transitionKit.material.SetTexture("_NextTex", nextTexture as Texture);
+            transitionKit.material.SetTexture("_NextTex", nextTexture);
 
             yield return transitionKit.StartCoroutine(transitionKit.tickProgressPropertyInMaterial(duration, false));
         }

@@ -54,7 +54,7 @@ namespace Quarafen.Game.Transition
         public Shader shaderForTransition()
         {
             // Shader.Find returns null when the shader is missing from the build.
-            return Shader.Find("Quarafen/Transitions/FadeTexture") as Shader;
+            return Shader.Find("Quarafen/Transitions/FadeTexture");
         }
 
 
@@ -84,7 +84,7 @@ namespace Quarafen.Game.Transition
             Texture2D nextTexture = this.captureScreen();
             nextTexture.name = "screen2";
 
-            transitionKit.material.SetTexture("_NextTex", nextTexture as Texture);
+            transitionKit.material.SetTexture("_NextTex", nextTexture);
 
 
 

@@ -52,7 +52,7 @@ namespace Quarafen.Game.Transition
 
         public Shader shaderForTransition()
         {
-            return Shader.Find("Quarafen/Transitions/LinearBlur") as Shader;
+            return Shader.Find("Quarafen/Transitions/LinearBlur");
         }
 
 
@@ -82,7 +82,7 @@ namespace Quarafen.Game.Transition
             Texture2D nextTexture = this.captureScreen();
             nextTexture.name = "screen2";
 
-            transitionKit.material.SetTexture("_NextTex", nextTexture as Texture);
+            transitionKit.material.SetTexture("_NextTex", nextTexture);
 
             yield return transitionKit.StartCoroutine(transitionKit.tickProgressPropertyInMaterial(duration, false));
         }
