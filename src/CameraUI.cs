@@ -177,14 +177,14 @@ public class CameraUI : MonoBehaviour {
 
             // The saved value never goes past 35. Finishing the last level (id 34) makes
             // breakedLevel 36, which is not saved and sends the player to Main instead.
-            if (breakedLevel <= 35) {
+            if (breakedLevel <= GameConfig.MAX_LEVEL) {
                 PlayerPrefs.SetInt ("BREAKED_LEVEL_KEY", breakedLevel);	
             }
 		}
 		
 		FadeColorTransition basicTransition = null;
 
-        if (breakedLevel > 35)
+        if (breakedLevel > GameConfig.MAX_LEVEL)
         {			
 			basicTransition = new FadeColorTransition ();
 			basicTransition.nextScene = "Main";

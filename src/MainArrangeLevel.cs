@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using Quarafen.Game.Manager;
 
 [AddComponentMenu("Quarafen/Main/ArrangeLevel")]
 public class MainArrangeLevel : MonoBehaviour {
@@ -73,7 +74,7 @@ public class MainArrangeLevel : MonoBehaviour {
 		
 		// Locked levels fill the remaining slots up to 35. They also go into activeButtonList so
 		// they animate with the rest.
-		for (int index = breakedLevel; index < 35; index++) {
+		for (int index = breakedLevel; index < GameConfig.TOTAL_LEVEL; index++) {
 			int page = index / 5;
 			int idx = index % 5;
 			idx -= 2;

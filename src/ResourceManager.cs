@@ -202,7 +202,7 @@ public class ResourceManager : MonoBehaviour
 				ResourceRequest request = Resources.LoadAsync<tk2dSpriteCollectionData> (path);
 				// Each key owns an equal slice. With 4 keys and 2 done, a request at progress 0.5
 				// shows 2*25 + 0.5*25 = 62.5.
-				var percentOfKey = (100.0f / lengthOfKey);
+				var percentOfKey = MAX_PERCENT / lengthOfKey;
 				while (!request.isDone) {
 					updatePercent = Mathf.Clamp (request.progress * percentOfKey + percent, 0, MAX_PERCENT);
 					// Only changed values are pushed, so listeners are not called every frame
@@ -230,12 +230,12 @@ public class ResourceManager : MonoBehaviour
 						_collectionData = null;
 					}
 				}
-				percent = 100.0f * (count + 1) / lengthOfKey;
+				percent = MAX_PERCENT * (count + 1) / lengthOfKey;
             }
             else
             {
                 Debug.Log("Exist Collection ---" + currentKey);
-                percent = 100.0f * (count + 1) / lengthOfKey;
+                percent = MAX_PERCENT * (count + 1) / lengthOfKey;
             }
             
             // Both branches count one slice, even for a key whose asset failed to load, so percent
@@ -262,7 +262,7 @@ public class ResourceManager : MonoBehaviour
         }
         // loadedFinish fires only when the bar reached 100. An empty keyList leaves updatePercent
         // at 0, so it never fires.
-        if (updatePercent >= 100.0f && loadedFinish != null)
+        if (updatePercent >= MAX_PERCENT && loadedFinish != null)
         {
             loadedFinish();
         }
@@ -295,7 +295,7 @@ public class ResourceManager : MonoBehaviour
             if (!gameCollections.TryGetValue(currentKey, out _collectionData))
             {
                 ResourceRequest request = Resources.LoadAsync<tk2dSpriteCollectionData>(path);
-                var percentOfKey = (100.0f / lengthOfKey);
+                var percentOfKey = MAX_PERCENT / lengthOfKey;
                 while (!request.isDone)
                 {
                     updatePercent = Mathf.Clamp(request.progress * percentOfKey + percent, 0, MAX_PERCENT);
@@ -326,12 +326,12 @@ public class ResourceManager : MonoBehaviour
                         _collectionData = null;
                     }
                 }
-                percent = 100.0f * (count + 1) / lengthOfKey;
+                percent = MAX_PERCENT * (count + 1) / lengthOfKey;
             }
             else
             {
                 Debug.Log("Exist Collection ---" + currentKey);
-                percent = 100.0f * (count + 1) / lengthOfKey;
+                percent = MAX_PERCENT * (count + 1) / lengthOfKey;
             }
 
             updatePercent = Mathf.Clamp(percent, 0, MAX_PERCENT);
@@ -347,7 +347,7 @@ public class ResourceManager : MonoBehaviour
                     loadedPercent((int)oldPercent);
                 }
             }
-            if (updatePercent >= 100.0f && loadedFinish != null)
+            if (updatePercent >= MAX_PERCENT && loadedFinish != null)
             {
                 loadedFinish();
             }

@@ -17,8 +17,7 @@ public class Test1 : MonoBehaviour {
 		if(joint!=null && joint.joint !=null)
 		{	
 			Debug.Log("angle in rad:"+joint.joint.JointAngle);
-			// 57.29578 is 180/pi, so 1 rad logs as about 57.3 degrees.
-			Debug.Log("angle in degree:"+57.29578f*joint.joint.JointAngle);
+			Debug.Log("angle in degree:"+Mathf.Rad2Deg*joint.joint.JointAngle);
 
 			if(isOn)
 				joint.SetMotorSpeed(10);

@@ -287,7 +287,7 @@ namespace Quarafen.Game.Level
 		{
 			// The first death in an attempt offers a revive (SAVEME). After a revive, saveMeCount
 			// is 1, so the next death goes straight to FAIL. RestartAll sets the count back to 0.
-			if (saveMeCount < 1) {
+			if (saveMeCount < GameConfig.TOTAL_SAVE_ME) {
 				StartCoroutine (waitTimeSaveMe (1.8f));
 			} else {
 				StartCoroutine (waitTimeFail (1.8f));
@@ -482,8 +482,8 @@ namespace Quarafen.Game.Level
 			// Each cell is 40/30 units times the prefab scale. With scale 1 and 30 columns the
 			// grid is 40 units wide, and bottomLeft.x is -20, which centres the grid on the
 			// origin.
-			float sizeBoxX = 40.0f / 30;
-			float sizeBoxY = 40.0f / 30;
+			float sizeBoxX = 40.0f / PTM;
+			float sizeBoxY = 40.0f / PTM;
 			float width = sizeBoxX * prefab1.gameObject.transform.localScale.x * groundData.col;
 			float height = sizeBoxY * prefab1.gameObject.transform.localScale.y * groundData.row;
 			bottomLeft = new Vector2 (-width / 2.0f, -height / 2.0f);
@@ -1906,7 +1906,7 @@ namespace Quarafen.Game.Level
 					int breakingLevel = PlayerPrefs.GetInt ("NUMBER_DEATH_KEY", 1);
 					breakingLevel++;
 					Debug.Log ("breakingLevel" + breakingLevel);
-					if (breakingLevel % 5 == 0) {
+					if (breakingLevel % GameConfig.MAX_DEATHS == 0) {
 						Debug.Log ("ShowVideoLog");
 						AndroidUtils.ShowVideo ();
 					}

@@ -408,10 +408,9 @@ namespace Quarafen.Game.Model
 
                     Vector3 subeuler = headerMc[3].transform.rotation.eulerAngles;
 
-                    // 57.29578 converts radians to degrees. The velocity is mirrored for the
-                    // left-flipped sprite, so the airborne pose tilts along the direction of
-                    // flight.
-                    subeuler.z = Mathf.Atan2(-fsBody.PhysicsBody.LinearVelocity.Y, fsBody.PhysicsBody.LinearVelocity.X) * 57.29578f - 180f;
+                    // The velocity is mirrored for the left-flipped sprite, so the airborne pose tilts
+                    // along the direction of flight.
+                    subeuler.z = Mathf.Atan2(-fsBody.PhysicsBody.LinearVelocity.Y, fsBody.PhysicsBody.LinearVelocity.X) * Mathf.Rad2Deg - 180f;
                     headerMc[3].transform.rotation = Quaternion.Euler(subeuler);
                 }
                 else if(fsBody.PhysicsBody.LinearVelocity.X > 2f)
@@ -420,7 +419,7 @@ namespace Quarafen.Game.Model
                     holderMc[3].transform.localScale = new Vector3(1f, 1f, 0f);
 
                     Vector3 subeuler = headerMc[3].transform.rotation.eulerAngles;
-                    subeuler.z = Mathf.Atan2(fsBody.PhysicsBody.LinearVelocity.Y, fsBody.PhysicsBody.LinearVelocity.X) * 57.29578f;
+                    subeuler.z = Mathf.Atan2(fsBody.PhysicsBody.LinearVelocity.Y, fsBody.PhysicsBody.LinearVelocity.X) * Mathf.Rad2Deg;
 
                     headerMc[3].transform.rotation = Quaternion.Euler(subeuler);
                 }
@@ -461,7 +460,7 @@ namespace Quarafen.Game.Model
 
                     // Tilts the walking pose to follow the slope: a flat normal (0,1) gives atan2
                     // = 90°, which becomes 0°.
-                    subeuler.z = Mathf.Atan2(max.Y, max.X) * 57.29578f - 90;
+                    subeuler.z = Mathf.Atan2(max.Y, max.X) * Mathf.Rad2Deg - 90;
                     headerMc[4].transform.rotation = Quaternion.Euler(subeuler);
                 }
                 else if(left)
@@ -470,7 +469,7 @@ namespace Quarafen.Game.Model
                     holderMc[4].transform.localScale = new Vector3(-1f, 1f, 0f);
                     Vector3 subeuler = headerMc[4].transform.rotation.eulerAngles;
 
-                    subeuler.z = -Mathf.Atan2(max.Y, max.X) * 57.29578f + 90;
+                    subeuler.z = -Mathf.Atan2(max.Y, max.X) * Mathf.Rad2Deg + 90;
                     headerMc[4].transform.rotation = Quaternion.Euler(subeuler);
                 }
 
