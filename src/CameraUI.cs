@@ -32,7 +32,7 @@ public class CameraUI : MonoBehaviour {
 	void OnEnable() {
 		// The speaker toggle reflects the saved music setting and defaults to on when nothing is
 		// saved. OnSpeakerToggle always writes both sound keys together.
-		bool soundIsOn = PlayerPrefsX.GetBool("ON_MUSIC_KEY", true);
+		bool soundIsOn = PlayerPrefsX.GetBool(GameConfig.ON_MUSIC_KEY, true);
 		if (speakerController != null) {
 			speakerController.IsOn = soundIsOn;
 		}
@@ -167,7 +167,7 @@ public class CameraUI : MonoBehaviour {
 	void menuNextClick() {
 
 		Time.timeScale = 1f;
-		int breakedLevel=PlayerPrefs.GetInt("BREAKED_LEVEL_KEY",1);
+		int breakedLevel=PlayerPrefs.GetInt(GameConfig.BREAKED_LEVEL_KEY,1);
         // This advances to the next level. Only when that level is the highest unlocked one does
         // the unlock move forward. For example, with BREAKED_LEVEL_KEY at 3 and current level 2,
         // the level becomes 3 and 4 is saved.
@@ -178,7 +178,7 @@ public class CameraUI : MonoBehaviour {
             // The saved value never goes past 35. Finishing the last level (id 34) makes
             // breakedLevel 36, which is not saved and sends the player to Main instead.
             if (breakedLevel <= GameConfig.MAX_LEVEL) {
-                PlayerPrefs.SetInt ("BREAKED_LEVEL_KEY", breakedLevel);	
+                PlayerPrefs.SetInt (GameConfig.BREAKED_LEVEL_KEY, breakedLevel);	
             }
 		}
 		
@@ -208,8 +208,8 @@ public class CameraUI : MonoBehaviour {
         }
         // One toggle drives both music and effects, and volume is either fully on (1) or muted
         // (0).
-        PlayerPrefsX.SetBool("ON_MUSIC_KEY", button.IsOn);
-        PlayerPrefsX.SetBool("ON_SOUND_KEY", button.IsOn);
+        PlayerPrefsX.SetBool(GameConfig.ON_MUSIC_KEY, button.IsOn);
+        PlayerPrefsX.SetBool(GameConfig.ON_SOUND_KEY, button.IsOn);
 		float volume = button.IsOn ? 1f : 0f;
 		if (SoundKit.instance != null) {
 			SoundKit.instance.soundEffectVolume = volume;

@@ -31,7 +31,7 @@ public class MainArrangeLevel : MonoBehaviour {
 			isArranged = true;
 		} else {
 			transform.localPosition = new Vector3(0.0f, -0.8f, 0.0f);
-			int breakedLevel = PlayerPrefs.GetInt("BREAKED_LEVEL_KEY", 1);
+			int breakedLevel = PlayerPrefs.GetInt(GameConfig.BREAKED_LEVEL_KEY, 1);
 			// Opens on the page of the highest unlocked level. Level 5 gives 5/5=1, then minus 1 =
 			// page 0. Level 6 gives page 1.
 			currentPage = breakedLevel / 5;
@@ -51,7 +51,7 @@ public class MainArrangeLevel : MonoBehaviour {
 		float w = tk2dCamera.Instance.nativeResolutionWidth/ tk2dCamera.Instance.CameraSettings.orthographicPixelsPerMeter;
 		activeButtonList.Clear ();
 		
-		int breakedLevel = PlayerPrefs.GetInt("BREAKED_LEVEL_KEY", 1);
+		int breakedLevel = PlayerPrefs.GetInt(GameConfig.BREAKED_LEVEL_KEY, 1);
 		currentPage = breakedLevel / 5;
 		if (breakedLevel % 5 == 0 & currentPage > 0) currentPage --;
 		for (int index = 0; index < breakedLevel; index++) {

@@ -37,8 +37,8 @@ public class MainInitialize : MonoBehaviour {
 	void Start () {
         AndroidUtils.checkSignature();
 
-		float musicVolume = PlayerPrefsX.GetBool("ON_SOUND_KEY", true) ? 1f : 0f;
-		float soundVolume = PlayerPrefsX.GetBool("ON_MUSIC_KEY", true) ? 1f : 0f;
+		float musicVolume = PlayerPrefsX.GetBool(GameConfig.ON_SOUND_KEY, true) ? 1f : 0f;
+		float soundVolume = PlayerPrefsX.GetBool(GameConfig.ON_MUSIC_KEY, true) ? 1f : 0f;
 		
 		if (SoundKit.instance != null) {
 			if (SoundKit.instance.backgroundSound != null) {
@@ -174,8 +174,8 @@ public class MainInitialize : MonoBehaviour {
 	}
 
 	private void OnSpeakerToggle(tk2dUIToggleButton button) {
-		PlayerPrefsX.SetBool("ON_MUSIC_KEY", button.IsOn);
-		PlayerPrefsX.SetBool("ON_SOUND_KEY", button.IsOn);
+		PlayerPrefsX.SetBool(GameConfig.ON_MUSIC_KEY, button.IsOn);
+		PlayerPrefsX.SetBool(GameConfig.ON_SOUND_KEY, button.IsOn);
 		
 		float musicVolume = button.IsOn ? 1f : 0f;
 		if (SoundKit.instance != null) {

@@ -128,7 +128,7 @@ namespace Quarafen.Game.Level
 		{
 			if (SoundKit.instance != null) {
 				float volume = 0;
-				if (PlayerPrefsX.GetBool ("ON_MUSIC_KEY", true)) {
+				if (PlayerPrefsX.GetBool (GameConfig.ON_MUSIC_KEY, true)) {
 					volume = 1;
 				}
 				// When the level is dark, the dark track replaces the adventure track. With music
@@ -1857,11 +1857,11 @@ namespace Quarafen.Game.Level
 					// undoing the muting applied by FAIL, SAVEME and COMPLETE.
 					float soundVolume = 0f;
 					float musicVolume = 0f;
-					if (PlayerPrefsX.GetBool ("ON_SOUND_KEY", true)) {
+					if (PlayerPrefsX.GetBool (GameConfig.ON_SOUND_KEY, true)) {
 						soundVolume = 1;
 					}
 
-					if (PlayerPrefsX.GetBool ("ON_MUSIC_KEY", true)) {
+					if (PlayerPrefsX.GetBool (GameConfig.ON_MUSIC_KEY, true)) {
 						musicVolume = 1;
 					}
 					if (SoundKit.instance != null && SoundKit.instance.backgroundSound != null) {
@@ -1903,14 +1903,14 @@ namespace Quarafen.Game.Level
 					// incremented count is a multiple of 5. Example: on a fresh install the counts
 					// go 2, 3, 4, 5, so the fourth failure shows a video, and every fifth failure
 					// after that does too.
-					int breakingLevel = PlayerPrefs.GetInt ("NUMBER_DEATH_KEY", 1);
+					int breakingLevel = PlayerPrefs.GetInt (GameConfig.NUMBER_DEATH_KEY, 1);
 					breakingLevel++;
 					Debug.Log ("breakingLevel" + breakingLevel);
 					if (breakingLevel % GameConfig.MAX_DEATHS == 0) {
 						Debug.Log ("ShowVideoLog");
 						AndroidUtils.ShowVideo ();
 					}
-					PlayerPrefs.SetInt ("NUMBER_DEATH_KEY", breakingLevel);
+					PlayerPrefs.SetInt (GameConfig.NUMBER_DEATH_KEY, breakingLevel);
 
 					if (cameraUI != null) {
 						cameraUI.ShowPauseController (false);
