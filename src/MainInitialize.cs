@@ -37,16 +37,16 @@ public class MainInitialize : MonoBehaviour {
 	void Start () {
         AndroidUtils.checkSignature();
 
-		float musicVolume = PlayerPrefsX.GetBool(GameConfig.ON_SOUND_KEY, true) ? 1f : 0f;
-		float soundVolume = PlayerPrefsX.GetBool(GameConfig.ON_MUSIC_KEY, true) ? 1f : 0f;
+		float soundVolume = PlayerPrefsX.GetBool(GameConfig.ON_SOUND_KEY, true) ? 1f : 0f;
+		float musicVolume = PlayerPrefsX.GetBool(GameConfig.ON_MUSIC_KEY, true) ? 1f : 0f;
 		
 		if (SoundKit.instance != null) {
 			if (SoundKit.instance.backgroundSound != null) {
-				SoundKit.instance.backgroundSound.audioSource.volume = soundVolume;
+				SoundKit.instance.backgroundSound.audioSource.volume = musicVolume;
 			}
 
-			SoundKit.instance.soundEffectVolume = musicVolume;
-			SoundKit.instance.playBackgroundMusic(SoundPool.Instance.musicMenu, soundVolume, true);
+			SoundKit.instance.soundEffectVolume = soundVolume;
+			SoundKit.instance.playBackgroundMusic(SoundPool.Instance.musicMenu, musicVolume, true);
 		}
 
 		if(speakerTog != null) {
@@ -55,7 +55,7 @@ public class MainInitialize : MonoBehaviour {
 			speakerTog.IsOn = true;
 		}
 
-		if(soundVolume == 0 && speakerTog != null) {
+		if(musicVolume == 0 && speakerTog != null) {
 			speakerTog.IsOn = false;
 		}
 
@@ -177,11 +177,11 @@ public class MainInitialize : MonoBehaviour {
 		PlayerPrefsX.SetBool(GameConfig.ON_MUSIC_KEY, button.IsOn);
 		PlayerPrefsX.SetBool(GameConfig.ON_SOUND_KEY, button.IsOn);
 		
-		float musicVolume = button.IsOn ? 1f : 0f;
+		float volume = button.IsOn ? 1f : 0f;
 		if (SoundKit.instance != null) {
-			SoundKit.instance.soundEffectVolume = musicVolume;
+			SoundKit.instance.soundEffectVolume = volume;
 			if (SoundKit.instance.backgroundSound != null) {
-				SoundKit.instance.backgroundSound.audioSource.volume = musicVolume;
+				SoundKit.instance.backgroundSound.audioSource.volume = volume;
 			}
 		}
 	}

@@ -161,7 +161,7 @@ namespace Quarafen.Game.Level
 			centerShaderPoints [3] = Vector4.zero;
 			centerShaderPoints [4] = Vector4.zero;
 			centerShaderPoints [5] = Vector4.zero;
-			int _countWindMakers = 2;
+			int _countLitObjects = 2;
 			// Lighting runs only in dark levels and only once both players exist. DrawMap creates
 			// them a few frames after Start, so the frames before that skip this block.
 			if (groundData != null && fireBoy != null && waterGirl != null && groundData.is_dark) {
@@ -193,14 +193,14 @@ namespace Quarafen.Game.Level
 						if (_object is Platform) {
 							Platform _platform = (Platform)_object;
 							if (_platform.isOn) {
-								_countWindMakers++;
-								// _countWindMakers starts at 2, so the first lit object (count 3)
+								_countLitObjects++;
+								// _countLitObjects starts at 2, so the first lit object (count 3)
 								// fills slot 2 xy, the second (count 4) slot 2 zw, the third slot
 								// 3 xy, and so on. Slots 2 to 5 hold eight points in all; a ninth
 								// platform or wind maker lit at the same time would compute slot
 								// 6, past the end of the six-element array.
-								int _index = _countWindMakers / 2;
-								int _modIndex = _countWindMakers % 2;
+								int _index = _countLitObjects / 2;
+								int _modIndex = _countLitObjects % 2;
 								if (_modIndex != 0) {
 									centerShaderPoints [_index + 1].x = (_object.transform.position.x - _deviation) * _scaleReducation;
 									centerShaderPoints [_index + 1].y = (_object.transform.position.y - _deviation) * _scaleReducation;
@@ -213,9 +213,9 @@ namespace Quarafen.Game.Level
 						if (_object is WindMaker) {
 							WindMaker _windMaker = (WindMaker)_object;
 							if (_windMaker.IsOn) {
-								_countWindMakers++;
-								int _index = _countWindMakers / 2;
-								int _modIndex = _countWindMakers % 2;
+								_countLitObjects++;
+								int _index = _countLitObjects / 2;
+								int _modIndex = _countLitObjects % 2;
 								if (_modIndex != 0) {
 									centerShaderPoints [_index + 1].x = (_object.transform.position.x - _deviation) * _scaleReducation;
 									centerShaderPoints [_index + 1].y = (_object.transform.position.y - _deviation) * _scaleReducation;
@@ -1903,14 +1903,14 @@ namespace Quarafen.Game.Level
 					// incremented count is a multiple of 5. Example: on a fresh install the counts
 					// go 2, 3, 4, 5, so the fourth failure shows a video, and every fifth failure
 					// after that does too.
-					int breakingLevel = PlayerPrefs.GetInt (GameConfig.NUMBER_DEATH_KEY, 1);
-					breakingLevel++;
-					Debug.Log ("breakingLevel" + breakingLevel);
-					if (breakingLevel % GameConfig.MAX_DEATHS == 0) {
+					int numberDeath = PlayerPrefs.GetInt (GameConfig.NUMBER_DEATH_KEY, 1);
+					numberDeath++;
+					Debug.Log ("numberDeath" + numberDeath);
+					if (numberDeath % GameConfig.MAX_DEATHS == 0) {
 						Debug.Log ("ShowVideoLog");
 						AndroidUtils.ShowVideo ();
 					}
-					PlayerPrefs.SetInt (GameConfig.NUMBER_DEATH_KEY, breakingLevel);
+					PlayerPrefs.SetInt (GameConfig.NUMBER_DEATH_KEY, numberDeath);
 
 					if (cameraUI != null) {
 						cameraUI.ShowPauseController (false);

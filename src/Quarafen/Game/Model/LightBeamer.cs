@@ -169,12 +169,12 @@ namespace Quarafen.Game.Model
 							FVector2 _view = new FVector2(_lightEnd.X - _lightStart.X, _lightEnd.Y - _lightStart.Y);
 							// The reflected direction keeps the incoming length, so each bounce's
 							// next segment is as long as the previous one.
-							var _reflectNormal = FVector2.Reflect(_view, _output.Normal);
-							_reflectNormal = FVector2.Add(_reflectNormal, _lightIntersect);
+							var _reflection = FVector2.Reflect(_view, _output.Normal);
+							_reflection = FVector2.Add(_reflection, _lightIntersect);
 							_lightStart.X = _lightIntersect.X;
 							_lightStart.Y = _lightIntersect.Y;
-							_lightEnd.X = _reflectNormal.X;
-							_lightEnd.Y = _reflectNormal.Y;
+							_lightEnd.X = _reflection.X;
+							_lightEnd.Y = _reflection.Y;
 						}
 					}
 					listOfIntersect.Add(_lightIntersect);

@@ -75,9 +75,9 @@ namespace Quarafen.Game.Model
                 }
             }
 			if (sliderJoint != null && mirrorJoint != null) {
-				float _jointAngleInDegrees = Mathf.Round(mirrorJoint.joint.JointAngle);
+				float _jointAngle = Mathf.Round(mirrorJoint.joint.JointAngle);
 				float _state = (Mathf.Abs(sliderJoint.joint.JointTranslation) / length) * -Mathf.PI * 0.5f + shift;
-				if (_state != _jointAngleInDegrees) {
+				if (_state != _jointAngle) {
 					if (bodyB != null) {
 						// Full travel of half the length turns the mirror by a quarter of pi, e.g.
 						// translation 2 with length 4 adds -pi/4 plus shift.
