@@ -40,8 +40,8 @@ namespace Quarafen.Game.Model
 					if (c.Contact.IsTouching() && c.Contact.Enabled && c.Other.UserData is Player)
 	        		{
 	            		LevelBase level = LevelBase.Instance;
-	            		Player obj = (Player)c.Other.UserData;
-	            		if (obj != null && obj.isFireBoy)
+	            		Player player = (Player)c.Other.UserData;
+	            		if (player != null && player.isFireBoy)
 						{
 							// Guards the counter and the sound so several touching contacts in one
 							// step add and play only once.

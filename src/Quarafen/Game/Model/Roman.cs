@@ -17,17 +17,17 @@ namespace Quarafen.Game.Model
 		{
 			base.Setting();
 	
-			Vector3 obj = transform.rotation.eulerAngles;
+			Vector3 angle = transform.rotation.eulerAngles;
 			switch( initDirection )
 			{
 				// Left tilts counterclockwise by 20 degrees, Right by the same amount clockwise.
 				case Direction.Left:
-					obj.z = 20f;
-					transform.rotation = Quaternion.Euler(obj);
+					angle.z = 20f;
+					transform.rotation = Quaternion.Euler(angle);
 					break;
 				case Direction.Right:
-					obj.z = -20f;
-					transform.rotation = Quaternion.Euler(obj);
+					angle.z = -20f;
+					transform.rotation = Quaternion.Euler(angle);
 					break;
 				default:
 					// do nothing

@@ -152,8 +152,8 @@ namespace Quarafen.Game.Model
 				if (c.Contact.IsTouching() && c.Contact.Enabled && c.Other.UserData is Player)
         		{
             		LevelBase level = LevelBase.Instance;
-            		Player obj = (Player)c.Other.UserData;
-            		if (obj != null && !obj.isFireBoy)
+            		Player player = (Player)c.Other.UserData;
+            		if (player != null && !player.isFireBoy)
 					{
 						if (level.collectedBlueDiamond != level.totalBlueDiamond)
 						{

@@ -25,12 +25,12 @@ namespace Quarafen.Game.Model
 				if (c.Contact.IsTouching() && c.Contact.Enabled && c.Other.UserData is Player)
         		{
 					LevelBase level = LevelBase.Instance;
-            		Player obj = (Player)c.Other.UserData;
-					if (obj != null && obj.isFireBoy)
+            		Player player = (Player)c.Other.UserData;
+					if (player != null && player.isFireBoy)
 					{
 						// Fail runs on every frame of contact, so the level must tolerate repeated
 						// calls.
-						obj.Kill( leftColIndex, leftRowIndex, rightColIndex, rightRowIndex);
+						player.Kill( leftColIndex, leftRowIndex, rightColIndex, rightRowIndex);
 						if( level != null )
 						{
 							level.Fail();
