@@ -669,14 +669,11 @@ public class ResourceManager : MonoBehaviour
     /// </summary>
     void OnDestroy()
     {
-        tk2dSpriteCollectionData m_data = null;
         foreach (tk2dSpriteCollectionData data in gameCollections.Values)
         {
-            m_data = data;
-            if (m_data != null)
+            if (data != null)
             {
-                m_data.UnloadTextures();
-                m_data = null;
+                data.UnloadTextures();
             }
         }
         gameCollections.Clear();

@@ -39,7 +39,6 @@ namespace Quarafen.Game.Model
 				{
 					if (c.Contact.IsTouching() && c.Contact.Enabled && c.Other.UserData is Player)
 	        		{
-	            		LevelBase level = LevelBase.Instance;
 	            		Player player = (Player)c.Other.UserData;
 	            		if (player != null && player.isFireBoy)
 						{
