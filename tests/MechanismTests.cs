@@ -309,8 +309,6 @@ namespace Tests
             Near(-0.67f, guide.transform.position.y);
         }
 
-        // Rules the jobs rest on.
-
         [Fact]
         public void ALeverFlipsOnlyOnceTurnedPastItsDeadZone()
         {
