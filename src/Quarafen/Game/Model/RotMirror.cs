@@ -113,8 +113,7 @@ namespace Quarafen.Game.Model
 			}
 			
 			float angle = fsBody.PhysicsBody.Rotation; // get current angle of mirror
-			bool _isOn = isOn;
-			if ( _isOn )
+			if ( isOn )
 			{
 				// Steps 0.065 rad per frame toward the lower limit, so a quarter turn takes about
 				// 25 frames; the clamp stops overshoot.
